@@ -43,7 +43,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			{
 				sReturnValue = sReturnValue + (char)(cVar - m_iaEncryptionArray[iKeyIndex]);
 				iKeyIndex++;
-				if(iKeyIndex == m_iaEncryptionArray.Length - 1) iKeyIndex = 0;
+				if(iKeyIndex == m_iaEncryptionArray.Length) iKeyIndex = 0;
 			}
 
 
