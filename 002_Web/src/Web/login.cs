@@ -65,6 +65,7 @@ namespace Privotia.TrackIT.Web
 
 				Response.Cookies.Clear();
 				Response.Cookies.Add(new HttpCookie("DBINDEX", cboDatabase.SelectedIndex.ToString()));
+				Request.Cookies.Set(Response.Cookies["DBINDEX"]); // TWDatabase reads it from the request; Mono does not copy response cookies there
 
 				int iUID =  WebSession.ValidateUser(txtUID.Text, txtPWD.Text);
 				string strUID = iUID.ToString();
