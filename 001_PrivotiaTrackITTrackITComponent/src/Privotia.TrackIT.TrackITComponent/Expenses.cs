@@ -72,8 +72,8 @@ namespace Privotia.TrackIT.TrackITComponent
         public static DataTable GetAllExpenseForUser(string strUID, DateTime dtStart, DateTime dtStop)
         {
             DataTable dtExpense = new DataTable();
-            dtExpense.Columns.Add("ID", System.Type.GetType("System.Guid"));
-            dtExpense.Columns.Add("SHEET", System.Type.GetType("System.Guid"));
+            dtExpense.Columns.Add("ID", System.Type.GetType("System.Object"));
+            dtExpense.Columns.Add("SHEET", System.Type.GetType("System.Object"));
             dtExpense.Columns.Add("project", System.Type.GetType("System.String"));
             dtExpense.Columns.Add("category", System.Type.GetType("System.String"));
             dtExpense.Columns.Add("date", System.Type.GetType("System.String"));

@@ -171,7 +171,7 @@ namespace Privotia.TrackIT.Web
 				foreach(DataGridItem dgi in DataGrid1.Items)
 				{
 					strUName = dgi.UniqueID;
-					if ( Request.Form[strUName + ":ckbDelete"] == "on" )
+					if ( Request.Form[strUName + this.IdSeparator + "ckbDelete"] == "on" )
 					{
 						strSQL +=  ( iSelCnt == 0 ? "" : " OR " ) + " ID='" + dgi.Cells[TableOrder.ID].Text.Replace("'", "''") + "' ";
 						iSelCnt += 1;

@@ -319,7 +319,7 @@ namespace Privotia.TrackIT.TrackITComponent
 						dOTRate, iRateID, iCostID, (int)dtaRead["OTCOSTID"], (int)dtaRead["OTRATEID"], false, false, "", ref iNewID);
 
 					SqlCommand cmdTemp = new SqlCommand();
-					cmdTemp.CommandText = "SELECT NAME,VALUE FROM TEMPCUSTOM WHERE ID='" + strSheetID + "'";
+					cmdTemp.CommandText = "SELECT NAME,VALUE FROM TEMPCUSTOM WHERE ID='" + dtaRead["ID"] + "'";
 					SqlConnection conTemp = TWDatabase.OpenDatabase();
 					cmdTemp.Connection = conTemp;
 					conTemp.Open();
@@ -464,14 +464,14 @@ namespace Privotia.TrackIT.TrackITComponent
 			{
             	int iNewID = 0;
 
-				sScript += GetSQLForExpenseInsert((int)dtaRead["PROJECT"], iEmployeeID , iGroupID, 
+				sScript += GetSQLForExpenseInsert((int)dtaRead["PROJECT"], iEmployeeID , (int)dtaRead["GROUP"], 
 					(DateTime)dtaRead["DATE"], (string)dtaRead["PURORD"], (string)dtaRead["INVNUM"], 
 					(double)dtaRead["AMOUNT"], (double)dtaRead["MARKUP"], (double)dtaRead["FIXED"],
 					(double)dtaRead["TAX1"], (double)dtaRead["TAX2"], (string)dtaRead["DESC"], 
 					(string)dtaRead["REQREI"], (string)dtaRead["BILLABLE"], false, true, false, "", ref iNewID);
 
 				SqlCommand cmdTemp = new SqlCommand();
-				cmdTemp.CommandText = "SELECT NAME,VALUE FROM TEMPCUSTOM WHERE ID='" + strSheetID + "'";
+				cmdTemp.CommandText = "SELECT NAME,VALUE FROM TEMPCUSTOM WHERE ID='" + dtaRead["ID"] + "'";
 				SqlConnection conTemp = TWDatabase.OpenDatabase();
 				cmdTemp.Connection = conTemp;
 				conTemp.Open();
