@@ -110,7 +110,7 @@ namespace Privotia.TrackIT.Web
 			double dTotal = 0;
 			double dDur = 0;
 			TableRow datarow;
-			foreach(DataRow row in dt.Rows)
+			foreach(DataRowView row in dt.DefaultView)
 			{
 				if(DateTime.Parse( (string)row["date"]) != dtCur)
 				{
