@@ -10,6 +10,8 @@ run=$top/.run
 site=$top/002_Web/site
 pgbin=$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -n 1)
 standin=$top/stubs/SqlServer/bin/Release/net10.0/SqlServer.dll
+# the cluster lives where the postgres user can reach it, whatever folder the checkout is in
+pgdata=/tmp/trackit-pg-$(echo "$top" | md5sum | cut -c1-8)
 mkdir -p "$run"
 
 stop() {
@@ -19,8 +21,8 @@ stop() {
 			rm -f "$run/$name.pid"
 		fi
 	done
-	if [ -f "$run/pgdata/postmaster.pid" ]; then
-		runuser -u postgres -- "$pgbin/pg_ctl" -D "$run/pgdata" -m fast -w stop >/dev/null || true
+	if [ -f "$pgdata/postmaster.pid" ]; then
+		runuser -u postgres -- "$pgbin/pg_ctl" -D "$pgdata" -m fast -w stop >/dev/null || true
 	fi
 }
 
@@ -38,13 +40,12 @@ if [ ! -f "$standin" ] || [ -n "$(find "$top/stubs/SqlServer" -name '*.cs' -newe
 fi
 
 # PostgreSQL: a cluster of its own, trusted on 127.0.0.1:5432
-chmod 755 "$run"
-if [ ! -d "$run/pgdata" ]; then
-	install -d -o postgres -g postgres "$run/pgdata"
-	runuser -u postgres -- "$pgbin/initdb" -D "$run/pgdata" -U postgres --auth=trust -E UTF8 >/dev/null
+if [ ! -d "$pgdata" ]; then
+	install -d -o postgres -g postgres "$pgdata"
+	runuser -u postgres -- "$pgbin/initdb" -D "$pgdata" -U postgres --auth=trust -E UTF8 >/dev/null
 fi
-if ! runuser -u postgres -- "$pgbin/pg_ctl" -D "$run/pgdata" status >/dev/null 2>&1; then
-	runuser -u postgres -- "$pgbin/pg_ctl" -D "$run/pgdata" -l "$run/pgdata/server.log" -w \
+if ! runuser -u postgres -- "$pgbin/pg_ctl" -D "$pgdata" status >/dev/null 2>&1; then
+	runuser -u postgres -- "$pgbin/pg_ctl" -D "$pgdata" -l "$pgdata/server.log" -w \
 		-o "-p 5432 -c listen_addresses=127.0.0.1 -k /tmp" start >/dev/null
 fi
 
@@ -76,6 +77,7 @@ if ! [ -f "$run/fastcgi.pid" ] || ! kill -0 "$(cat "$run/fastcgi.pid")" 2>/dev/n
 fi
 if ! [ -f "$run/nginx.pid" ] || ! kill -0 "$(cat "$run/nginx.pid")" 2>/dev/null; then
 	cat >"$run/nginx.conf" <<CONF
+user root;
 pid $run/nginx.pid;
 error_log $run/nginx.log;
 events {}

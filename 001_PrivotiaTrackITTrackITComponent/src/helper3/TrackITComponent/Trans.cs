@@ -72,7 +72,7 @@ namespace Privotia.TrackIT.TrackITComponent
 		public static DataTable GetAllTransForUser(string strUID, DateTime dtStart, DateTime dtStop)
 		{
 			DataTable dtTrans = new DataTable();
-			dtTrans.Columns.Add("ID",System.Type.GetType("System.Guid"));
+			dtTrans.Columns.Add("ID",System.Type.GetType("System.Object"));
 			dtTrans.Columns.Add("project",System.Type.GetType("System.String"));
 			dtTrans.Columns.Add("task",System.Type.GetType("System.String"));
 			dtTrans.Columns.Add("date",System.Type.GetType("System.String"));

@@ -264,8 +264,11 @@ namespace Privotia.TrackIT.Web
 			try
 			{
 				DateTime.Parse(txtDate.Text);
-				DateTime.Parse(txtStart.Text);
-				DateTime.Parse(txtStop.Text);
+				if(txtStart.Text != "" || txtStop.Text != "") // with neither, the duration is placed by Trans.CalculateStartStop
+				{
+					DateTime.Parse(txtStart.Text);
+					DateTime.Parse(txtStop.Text);
+				}
 				DateTime.Parse(txtDuration.Text);
 
 				return true;
@@ -348,15 +351,16 @@ namespace Privotia.TrackIT.Web
 			string strFinalTotal = txtDuration.Text;
 			strFinalTotal = CommonFunction.DecToTime(strFinalTotal, false);
 
-			string strFinalStart = CommonFunction.InsertColon(txtStart.Text, false);
-			string strFinalStop = CommonFunction.InsertColon(txtStop.Text, false);
+			string strFinalStart = txtStart.Text == "" ? "" : CommonFunction.InsertColon(txtStart.Text, false);
+			string strFinalStop = txtStop.Text == "" ? "" : CommonFunction.InsertColon(txtStop.Text, false);
 
 			try
 			{
 				if(m_strTimeID == null || m_strTimeID =="")
 				{
 					// Add Time
-					int iRes = Trans.AddTempTimeSheet(Guid.NewGuid(),
+					m_strTimeID = Guid.NewGuid().ToString(); // the id its custom fields are saved under
+					int iRes = Trans.AddTempTimeSheet(new Guid(m_strTimeID),
 						   Guid.Empty, 
 						   cboProject.SelectedItem.Value,
 						   cboTask.SelectedItem.Value, 

@@ -163,7 +163,7 @@ namespace Privotia.TrackIT.Web
 					row.Cells[TableOrder.edit].Controls.Add(img);
 				}
 				
-				if(Request.UrlReferrer.AbsoluteUri.IndexOf("submit") == -1)
+				if(Request.UrlReferrer == null || Request.UrlReferrer.AbsoluteUri.IndexOf("submit") == -1)
 				{
 					if(row.Cells[TableOrder.deletable].Text.ToLower() == "true")
 					{
@@ -221,7 +221,7 @@ namespace Privotia.TrackIT.Web
 				foreach (DataGridItem item in DataGrid1.Items)
 				{
 					itemID = item.UniqueID;
-					if(Request.Form[itemID + ":ckbDelete"]== "on")
+					if(Request.Form[itemID + this.IdSeparator + "ckbDelete"]== "on")
 					{
 						strSQL += Trans.GetSQLForTempTransDelete(new Guid(item.Cells[TableOrder.ID].Text), new Guid(item.Cells[TableOrder.SHEET].Text));
 						++iCount;
