@@ -193,7 +193,7 @@ namespace Privotia.TrackIT.Web
 				string strKey;
 				foreach(DataGridItem dgi in DataGrid1.Items)
 				{
-					strKey = dgi.UniqueID + ":percentage";
+					strKey = dgi.UniqueID + this.IdSeparator + "percentage";
 					Preference.UpdateETC(dgi.Cells[TableOrder.ID].Text,
 						dgi.Cells[TableOrder.PID].Text,
 						dgi.Cells[TableOrder.TID].Text, 

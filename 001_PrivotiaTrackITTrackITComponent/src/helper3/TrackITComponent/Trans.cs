@@ -1221,7 +1221,8 @@ namespace Privotia.TrackIT.TrackITComponent
 						{
 							if((bool)dr["editable"+i]== true && (double)dr["day"+i]!=0)// for new version , if editable and not time 0 then add time
 							{
-								int iresult = AddTempTimeSheet(Guid.NewGuid(),
+								Guid guidNew = Guid.NewGuid();
+								int iresult = AddTempTimeSheet(guidNew,
 									Guid.Empty,
 									dr["project"].ToString(),
 									dr["task"].ToString(),
@@ -1238,7 +1239,7 @@ namespace Privotia.TrackIT.TrackITComponent
 									strDayStart, 
 									true);
 
-								if(iresult != 1) throw new Exception();
+								if(iresult != 1 || AddCustomInBulk(guidNew.ToString(), "M", dr["customfields"+i].ToString()) != 1) throw new Exception();
 
 								
 							}

@@ -680,6 +680,7 @@ namespace Privotia.TrackIT.Web
 		private void InitializeComponent()
 		{    
 			this.cmdGo.Click += new System.EventHandler(this.cmdGo_Click);
+			this.cboProject.SelectedIndexChanged += new System.EventHandler(this.cboProject_SelectedIndexChanged);
 			this.cmdSave.Click += new System.EventHandler(this.cmdSave_Click);
 			this.cmdGeneral.Click += new System.Web.UI.ImageClickEventHandler(this.cmdGeneral_Click);
 			this.cmdCustomField.Click += new System.Web.UI.ImageClickEventHandler(this.cmdCustomField_Click);
