@@ -54,7 +54,7 @@ first=1
 for db in $(grep -o '<DATABASE[^>]*>[^<]*' "$site/database.xml" | sed 's/.*>//'); do
 	name=$(echo "$db" | tr 'A-Z' 'a-z')
 	if [ -n "${TRACKIT_FRESH:-}" ]; then
-		runuser -u postgres -- psql -h 127.0.0.1 -U postgres -qc "DROP DATABASE IF EXISTS $name WITH (FORCE)" >/dev/null
+		dotnet "$standin" --drop "$name"
 	fi
 	if ! runuser -u postgres -- psql -h 127.0.0.1 -U postgres -lqtA | cut -d'|' -f1 | grep -qx "$name"; then
 		files="$top/001_PrivotiaTrackITTrackITComponent/schema.sql"
