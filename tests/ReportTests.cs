@@ -181,6 +181,49 @@ namespace Privotia.TrackIT.Tests
 		}
 
 		[Fact]
+		public void TimeAndExpensesWithoutTheirTaskCategoryProjectOrAssignmentAreStillTotalled()
+		{
+			// pending 12/9: Mobile App 4 h on task 999, 1 h on Design (no assignment of John), 12.00 in category 999
+			// and 5.00 of Meals on project 999; tasks, categories and projects 999 do not exist
+			SiteClient.Execute("INSERT INTO TEMPTRANS VALUES ('7a7a7a7a-0000-0000-0000-000000000074', NULL, 2, 999, 1, '20261209', '0900', '1300', 4, 0, -1, 'report test no task')");
+			SiteClient.Execute("INSERT INTO TEMPTRANS VALUES ('7a7a7a7a-0000-0000-0000-000000000076', NULL, 2, 1, 1, '20261209', '1300', '1400', 1, 0, -1, 'report test no assignment')");
+			SiteClient.Execute("INSERT INTO TEMPACTEXP VALUES ('7a7a7a7a-0000-0000-0000-000000000075', NULL, 2, 1, 999, '20261209', '', 'R-2', 12, 1, 0, 0, 0, 'report test no category', 'T', 'T')");
+			SiteClient.Execute("INSERT INTO TEMPACTEXP VALUES ('7a7a7a7a-0000-0000-0000-000000000077', NULL, 999, 1, 2, '20261209', '', 'R-3', 5, 1, 0, 0, 0, 'report test no project', 'T', 'T')");
+			try
+			{
+				Assert.Equal(new[] {
+					"RowColor: Mobile App|Design|1.00|7.69%|0.00|0.00",
+					"RowColor: |Unknown|4.00|30.77%|0.00|0.00",
+					"RowColor: Total :||5.00|38.46%|0",
+					"RowWhite: Website Redesign|Design|8.00|61.54%|40.00|25.00",
+					"RowWhite: Total :||8.00|61.54%|40",
+					"RowWhite: Grand Total||13.00|100%|40.00" }, December2026("rep_time_protas.aspx"));
+				Assert.Equal(new[] {
+					"RowWhite: Design|9.00|69.23%",
+					"RowColor: Unknown|4.00|30.77%",
+					"RowWhite: Grand Total :|13.00|100%" }, December2026("rep_time_tas.aspx"));
+				Assert.Equal(new[] {
+					"RowColor: Mobile App|[None]|$12.00",
+					"RowColor: Total :||$12.00",
+					"RowWhite: Website Redesign|Travel|$120.50",
+					"RowWhite: Total :||$120.50",
+					"RowColor: Unknown||$5.00",
+					"RowColor: Total :||$5.00",
+					"RowWhite: Grand Total||$137.50" }, December2026("rep_expense_pro.aspx"));
+				Assert.Equal(new[] {
+					"RowWhite: Meals|$5.00",
+					"RowColor: Travel|$120.50",
+					"RowWhite: [None] or Unknown Category|$12.00",
+					"RowColor: Grand Total :|$137.50" }, December2026("rep_expense_cate.aspx"));
+			}
+			finally
+			{
+				SiteClient.Execute("DELETE FROM TEMPTRANS WHERE ID IN ('7a7a7a7a-0000-0000-0000-000000000074', '7a7a7a7a-0000-0000-0000-000000000076')");
+				SiteClient.Execute("DELETE FROM TEMPACTEXP WHERE ID IN ('7a7a7a7a-0000-0000-0000-000000000075', '7a7a7a7a-0000-0000-0000-000000000077')");
+			}
+		}
+
+		[Fact]
 		public void AccrualReportGivesTheHoursLeft()
 		{
 			// 32 carried over + 1 per 8 approved hours worked (8); pending time does not count

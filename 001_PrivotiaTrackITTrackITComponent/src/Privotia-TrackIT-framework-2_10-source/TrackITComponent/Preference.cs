@@ -277,9 +277,10 @@ namespace Privotia.TrackIT.TrackITComponent {
 			System.Collections.Specialized.NameValueCollection co_ret = 
 				new System.Collections.Specialized.NameValueCollection ();
 			String strSELECT = "SELECT * FROM CUSTOMTEMPLATE WHERE LINKTYPE='" + TWDatabase.FixDBString(sType) + "' AND (EMPLOYEE=0 " + (UID=="" ? "" : " OR EMPLOYEE=" + SqlLiteral(UID)) + ")" ;
+			SqlDataReader r = null;
 			try
 			{
-				SqlDataReader r = TWDatabase.ReadDataToReader(strSELECT);
+				r = TWDatabase.ReadDataToReader(strSELECT);
 				while (r.Read())
 				{
 					String name , value;
@@ -297,6 +298,10 @@ namespace Privotia.TrackIT.TrackITComponent {
 			{
 				return  null;
 			}
+			finally
+			{
+				if (r != null) r.Close();
+			}
 		}
 
 		public static String GetCustomFields (String sItemID , String sType) {
@@ -313,9 +318,10 @@ namespace Privotia.TrackIT.TrackITComponent {
 					+ TWDatabase.FixDBString(sItemID) + 
 					"' )";
 			}
+			SqlDataReader r = null;
 			try
 			{
-				SqlDataReader r = TWDatabase.ReadDataToReader(strSELECT);
+				r = TWDatabase.ReadDataToReader(strSELECT);
 				while (r.Read())
 				{
 					String name , value;
@@ -332,6 +338,10 @@ namespace Privotia.TrackIT.TrackITComponent {
 			catch (System.Exception )
 			{
 				return "";
+			}
+			finally
+			{
+				if (r != null) r.Close();
 			}
 		}
 
@@ -343,9 +353,10 @@ namespace Privotia.TrackIT.TrackITComponent {
 			} else {
 				strSELECT = "SELECT NAME,VALUE FROM TEMPCUSTOM WHERE   ID='" + TWDatabase.FixDBString(sItemID) + "' ";
 			}
+			SqlDataReader r = null;
 			try
 			{
-				SqlDataReader r = TWDatabase.ReadDataToReader(strSELECT);
+				r = TWDatabase.ReadDataToReader(strSELECT);
 				while (r.Read())
 				{
 					String name , value;
@@ -362,6 +373,10 @@ namespace Privotia.TrackIT.TrackITComponent {
 			catch (System.Exception )
 			{
 				return "";
+			}
+			finally
+			{
+				if (r != null) r.Close();
 			}
 		}
 
@@ -496,8 +511,8 @@ namespace Privotia.TrackIT.TrackITComponent {
 
 				while (r.Read()) 
 				{
-					strProName = (string) r["PRONAME"];
-					strProTasName = (string) r["TASNAME"];
+					strProName = r["PRONAME"].ToString();
+					strProTasName = r["TASNAME"].ToString();
 					iProId = (int)r["PROID"];
 					if (iProId != iTmpProjId)
 					{
@@ -522,8 +537,8 @@ namespace Privotia.TrackIT.TrackITComponent {
 						{
 							if (strProTasName != "")
 							{
-								double dblEstimate = (double) r["ESTTOTAL"];
-								double dblETC = (double) r["ETC"];
+								double dblEstimate = r.IsDBNull(r.GetOrdinal("ESTTOTAL")) ? 0 : (double) r["ESTTOTAL"];
+								double dblETC = r.IsDBNull(r.GetOrdinal("ETC")) ? 0 : (double) r["ETC"];
 								double dblPercent;
 								if (dblEstimate == 0 || dblETC == 0)
 									dblPercent = 0;
@@ -536,7 +551,7 @@ namespace Privotia.TrackIT.TrackITComponent {
 								dr["TASID"] = (int)r["TASID"];
 								dr["TASNAME"] = strProTasName;
 								dr["TOTAL"] = (double) r["TOTAL"];
-								dr["ESTTOTAL"] = (double) r["ESTTOTAL"];
+								dr["ESTTOTAL"] = dblEstimate;
 								dr["PERCOM"] = dblPercent;
 								dtSummary.Rows.Add(dr);
 							}
@@ -630,7 +645,7 @@ namespace Privotia.TrackIT.TrackITComponent {
 
 				while (r.Read())
 				{
-					strTaskName = (string) r["TASNAME"];
+					strTaskName = r["TASNAME"].ToString();
 					if (strTaskName == "")
 						dblTotalUnknown += (double) r["TOTAL"];
 					else 
@@ -749,9 +764,9 @@ namespace Privotia.TrackIT.TrackITComponent {
 				SqlDataReader r = TWDatabase.ReadDataToReader(strSELECT);
 				while (r.Read())
 				{
-					strProname = (string)r["PRONAME"];
-					strCatname = (string) r["CATNAME"];
-					iProid = (int) r["PROID"];
+					strProname = r["PRONAME"].ToString();
+					strCatname = r["CATNAME"].ToString();
+					iProid = r.IsDBNull(r.GetOrdinal("PROID")) ? 0 : (int) r["PROID"];
 					if (iProid != iTmpProid)
 					{
 						if (dblTemp > 0)
@@ -856,7 +871,7 @@ namespace Privotia.TrackIT.TrackITComponent {
 				SqlDataReader r = TWDatabase.ReadDataToReader(strSelect);
 				while (r.Read())
 				{
-					strCatname = (string) r["CATNAME"];
+					strCatname = r["CATNAME"].ToString();
 					if (strCatname == "")
 					{
 						dblUnknown += (double) r["TOTAL"];
