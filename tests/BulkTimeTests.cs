@@ -58,6 +58,15 @@ namespace Privotia.TrackIT.Tests
 		}
 
 		[Fact]
+		public void ADateThatIsNotADateShowsTheWeekOfToday()
+		{
+			SiteClient client = new SiteClient(2);
+			client.Get("bulktime.aspx");
+			client.Post("txtDate", "next week", "cmdGo", "Go");
+			Assert.Equal(DateTime.Today.ToString("M/d/yyyy"), SiteClient.FormFields(client.Html)["txtDate"]);
+		}
+
+		[Fact]
 		public void HoursThatAreNotANumberAreRefusedAndNothingIsSaved()
 		{
 			Clean();

@@ -37,6 +37,9 @@ namespace Privotia.TrackIT.Tests
 
 			client = LogIn("peter", "peter1234");
 			Assert.Contains("You have not been licensed to use Track-IT web edition.", client.Html);
+
+			// opened with no message at all, the error page still answers
+			client.Get("error.aspx");
 		}
 
 		[Fact]

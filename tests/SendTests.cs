@@ -86,6 +86,25 @@ namespace Privotia.TrackIT.Tests
 		}
 
 		[Fact]
+		public void ARangeStartingTodayIsRefusedAndNothingIsSent()
+		{
+			string strToday = DateTime.Today.ToString("yyyyMMdd");
+			AddTime(2, 1, 2, strToday);
+			try
+			{
+				SiteClient client = Send(2, DateTime.Today.ToString("M/d/yyyy"), DateTime.Today.AddDays(6).ToString("M/d/yyyy"));
+				Assert.Equal(" The Start Date must later than Stop date in Timesheet! ", ExpenseTests.Value(client.Html, "ErrorMsg"));
+				Assert.Equal(1, SiteClient.Scalar("SELECT COUNT(ID) FROM TEMPTRANS WHERE EMPLOYEE=2 AND [DATE]='" + strToday + "'"));
+				Assert.Equal(new DateTime(2026, 12, 7), SiteClient.Scalar("SELECT TSDFROM FROM EMPPREFS WHERE EMPLOYEE=2"));
+			}
+			finally
+			{
+				SiteClient.Execute("DELETE FROM TEMPTRANS WHERE EMPLOYEE=2 AND [DATE]='" + strToday + "'");
+				SiteClient.Execute("DELETE FROM TRANS WHERE EMPLOYEE=2 AND [DATE]='" + strToday + "'");
+			}
+		}
+
+		[Fact]
 		public void AccrualPastTheMaximumIsWarnedAndCanBeSubmittedAnyway()
 		{
 			AddTime(1, 1, 1, "20261126");

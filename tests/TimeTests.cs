@@ -100,6 +100,25 @@ namespace Privotia.TrackIT.Tests
 		}
 
 		[Fact]
+		public void AProjectAssignedWithoutTasksCanBeChosen()
+		{
+			SiteClient.Execute("INSERT INTO PROJECT (ID, NAME, TARGET) VALUES (90, 'Time test project', 0)");
+			SiteClient.Execute("INSERT INTO ASSIGN (ID, EMPLOYEE, PROJECT, TASK, HOURS, ETC, PRORATE, EMPRATE, EMPCOST) VALUES (90, 1, 90, 0, 0, 0, 1, 75, 40)");
+			try
+			{
+				SiteClient client = Timer();
+				client.Post("cboProject", "90", "__EVENTTARGET", "cboProject");
+				Assert.Null(SiteClient.FormFields(client.Html)["cboTask"]);
+				Assert.Equal("-1", SiteClient.FormFields(client.Html)["cboComCO"]);
+			}
+			finally
+			{
+				SiteClient.Execute("DELETE FROM ASSIGN WHERE ID=90");
+				SiteClient.Execute("DELETE FROM PROJECT WHERE ID=90");
+			}
+		}
+
+		[Fact]
 		public void AnOverlappingEntryIsRefused()
 		{
 			Clear("20261105");

@@ -209,7 +209,11 @@ namespace Privotia.TrackIT.Web
 		{
 			try
 			{
-				ValidateAll();
+				if(ValidateAll() != 1)
+				{
+					cmdGo_Click(sender, e);	// says what is wrong with the dates
+					return;
+				}
 				if(ckbT.Checked)
 				{
 					SubmitTimesheet();

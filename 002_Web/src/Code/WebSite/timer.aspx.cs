@@ -451,7 +451,7 @@ namespace Privotia.TrackIT.Web
 		private void cboProject_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			WebEditionUI.FillTaskAssignmentIntoCombo(cboTask,cboProject,init.m_strUID);
-			WebEditionUI.FillASSIGNOTCbo(cboComCO, cboCliCO, init.m_strUID,cboProject.SelectedItem.Value, cboTask.SelectedItem.Value);
+			WebEditionUI.FillASSIGNOTCbo(cboComCO, cboCliCO, init.m_strUID,cboProject.SelectedItem.Value, cboTask.SelectedItem == null ? "-1" : cboTask.SelectedItem.Value);
 		}
 
 		private void cboTask_SelectedIndexChanged(object sender, System.EventArgs e)

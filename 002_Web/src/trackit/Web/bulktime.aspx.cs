@@ -162,7 +162,17 @@ namespace Privotia.TrackIT.Web
 			cell.Text = "";
 			row.Cells.Add(cell);
 
-			DateTime dtStart = DateTime.Parse(this.txtDate.Text);
+			DateTime dtStart;
+			try
+			{
+				dtStart = DateTime.Parse(this.txtDate.Text);
+			}
+			catch(Exception)
+			{
+				// not a date: the week of today, as GetBulkTime falls back to
+				this.txtDate.Text = DateTime.Today.ToShortDateString();
+				dtStart = DateTime.Today;
+			}
 
 			for(int i = 0; i < 7; i++)
 			{
@@ -306,6 +316,8 @@ namespace Privotia.TrackIT.Web
 			}
 			catch(Exception ex)
 			{
+				if(this.txtDate.Text == DateTime.Today.ToShortDateString())
+					throw;	// not the date: today's week would fail the same way
 				this.txtDate.Text = DateTime.Today.ToShortDateString();
 				return GetBulkTime();
 			}
