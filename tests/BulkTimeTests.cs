@@ -118,6 +118,23 @@ namespace Privotia.TrackIT.Tests
 		}
 
 		[Fact]
+		public void ASaveThatFailsKeepsTheWeekAsItWas()
+		{
+			Clean();
+			AddEntry(2, Guid.Empty.ToString(), 2, 3, "20261116", 2);
+			AddEntry(2, Guid.Empty.ToString(), 1, 2, "20261117", 3);
+			SiteClient client = OpenWeek(2);
+			// rows: 0 Mobile App / Testing, 1 Website Redesign / Development; 20 hours from the day start of 8:00 pass midnight
+			client.Post("txtDay_0_2", "20", "cmdSave", "Save");
+
+			Assert.Contains("Error occurred when update time enties.", SiteClient.FormFields(client.Html)["ErrorMsg"]);
+			Assert.Equal(2.0, (double)Entry(2, "20261116", "TOTAL"));
+			Assert.Equal(3.0, (double)Entry(2, "20261117", "TOTAL"));
+			Assert.Equal(2, (int)SiteClient.Scalar("SELECT COUNT(*) FROM TEMPTRANS WHERE EMPLOYEE = 2 AND [DATE] BETWEEN " + Week));
+			Clean();
+		}
+
+		[Fact]
 		public void DaysUnderReviewShowAsLabelsAndAreKeptBySave()
 		{
 			Clean();

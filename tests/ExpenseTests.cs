@@ -74,6 +74,20 @@ namespace Privotia.TrackIT.Tests
 			Assert.Equal(60.0, SiteClient.Scalar("SELECT AMOUNT FROM TEMPACTEXP WHERE ID='" + id + "'"));
 			Assert.Equal("exp edited", SiteClient.Scalar("SELECT [DESC] FROM TEMPACTEXP WHERE ID='" + id + "'"));
 			Assert.Equal(2, SiteClient.Scalar("SELECT [GROUP] FROM TEMPACTEXP WHERE ID='" + id + "'"));
+
+			// one on a sheet under review is not given to the form
+			Guid guidSheet = Guid.NewGuid();
+			SiteClient.Execute("INSERT INTO SHEET VALUES ('" + guidSheet + "', 1, 3, 'U', 'Expense test sheet', '')");
+			SiteClient.Execute("UPDATE TEMPACTEXP SET SHEET='" + guidSheet + "' WHERE ID='" + id + "'");
+			try
+			{
+				client.Get("expense.aspx?id=" + id);
+				Assert.Equal("", Value(client.Html, "txtAmount") ?? "");
+			}
+			finally
+			{
+				SiteClient.Execute("DELETE FROM SHEET WHERE ID='" + guidSheet + "'");
+			}
 		}
 
 		[Fact]

@@ -78,6 +78,37 @@ namespace Privotia.TrackIT.Tests
 		}
 
 		[Fact]
+		public void WithoutAManagerTimeOfATaskNotAssignedTakesTheTaskProrating()
+		{
+			// Mary has no assignment of Website Redesign / Design: the group rate and TASK.PRORATE are taken
+			AddTime(2, 1, 1, "20261126");
+			Send(2, "11/23/2026", "11/29/2026");
+			Assert.Equal(0, SiteClient.Scalar("SELECT COUNT(ID) FROM TEMPTRANS WHERE EMPLOYEE=2 AND " + Range));
+			Assert.Equal(110.0, SiteClient.Scalar("SELECT EMPRATE FROM TRANS WHERE EMPLOYEE=2 AND TASK=1 AND " + Range));
+			Assert.Equal(1.0, SiteClient.Scalar("SELECT PRORATE FROM TRANS WHERE EMPLOYEE=2 AND TASK=1 AND " + Range));
+		}
+
+		[Fact]
+		public void ASheetThatCannotBeStoredIsReportedAndNothingIsSent()
+		{
+			// SHEET.TITLE holds 100 characters
+			string strTitle = new string('t', 101);
+			AddTime(1, 1, 2, "20261124");
+			ExpenseTests.AddExpense(1, "20261124", 30, "send test expense");
+			SiteClient client = new SiteClient(1);
+			client.Get("send.aspx");
+			client.Post("txtTimesheetTitle", strTitle, "txtExpenseTitle", "Send test expenses", "txtTFrom", "11/23/2026", "txtTTo", "11/29/2026",
+				"txtEFrom", "11/23/2026", "txtETo", "11/29/2026", "cmdSend", "Submit");
+			Assert.False(string.IsNullOrEmpty(ExpenseTests.Value(client.Html, "ErrorMsg")));
+			Assert.DoesNotContain("parent.expensesheetFrame.location = 'expenseList.aspx", client.Html);
+			Assert.Equal(0, SiteClient.Scalar("SELECT COUNT(ID) FROM TEMPTRANS WHERE EMPLOYEE=1 AND SHEET<>'" + Guid.Empty + "' AND " + Range));
+
+			client.Post("ckbT", null, "txtExpenseTitle", strTitle, "ErrorMsg", "", "cmdSend", "Submit");
+			Assert.False(string.IsNullOrEmpty(ExpenseTests.Value(client.Html, "ErrorMsg")));
+			Assert.Equal(0, SiteClient.Scalar("SELECT COUNT(ID) FROM TEMPACTEXP WHERE EMPLOYEE=1 AND SHEET<>'" + Guid.Empty + "' AND " + Range));
+		}
+
+		[Fact]
 		public void RangeWithNothingToSubmitIsReported()
 		{
 			SiteClient client = Send(1, "1/5/2025", "1/11/2025");

@@ -125,6 +125,9 @@ namespace Privotia.TrackIT.Tests
 			Assert.Equal("", ErrorMsg(Save(Timer(), "11/5/2026", "9:00", "10:30", "1:30", "Time test first")));
 			SiteClient client = Save(Timer(), "11/5/2026", "10:00", "11:00", "1:00", "Time test overlap");
 			Assert.Equal(" Timesheet Overlap!", ErrorMsg(client));
+			// the same times, and times around the first entry
+			Assert.Equal(" Timesheet Overlap!", ErrorMsg(Save(Timer(), "11/5/2026", "9:00", "10:30", "1:30", "Time test same")));
+			Assert.Equal(" Timesheet Overlap!", ErrorMsg(Save(Timer(), "11/5/2026", "8:00", "11:00", "3:00", "Time test around")));
 			Assert.Equal(1, SiteClient.Scalar("SELECT COUNT(*) FROM TEMPTRANS WHERE EMPLOYEE=1 AND [DATE]='20261105'"));
 		}
 
@@ -145,6 +148,12 @@ namespace Privotia.TrackIT.Tests
 			Assert.Equal("", ErrorMsg(client));
 			Assert.Equal("0900-1115", Entry("Time test edited", "START + '-' + STOP"));
 			Assert.Equal(2.25, SiteClient.Scalar("SELECT TOTAL FROM TEMPTRANS WHERE ID='" + strID + "'"));
+
+			// with only a duration, the only entry of the day starts again at the day start
+			client.Get("timer.aspx?id=" + strID);
+			client.Post("txtStart", "", "txtStop", "", "txtDuration", "3:00", "cmdSave", "Save");
+			Assert.Equal("", ErrorMsg(client));
+			Assert.Equal("0800-1100", Entry("Time test edited", "START + '-' + STOP"));
 		}
 
 		[Fact]

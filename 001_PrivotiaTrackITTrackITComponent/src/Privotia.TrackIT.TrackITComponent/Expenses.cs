@@ -161,7 +161,7 @@ namespace Privotia.TrackIT.TrackITComponent
 				double dTax2 = TAX2==""?0:Convert.ToDouble(TAX2); 
 				Guid guidNewID = Guid.Empty;
 
-				string sSQL = GetSQLForTempExpenseInsert(Guid.Empty, 
+				string sSQL = GetSQLForTempExpenseInsert(sheet, 
 					iProjectID, iEmployeeID, iCategoryID, dDate, PURORD, 
 					INVNUM, dAmount, dMarkup, dFixed, dTax1, dTax2, DESC, REQREI, 
 					BILLABLE, out guidNewID);
@@ -218,8 +218,8 @@ namespace Privotia.TrackIT.TrackITComponent
 	{
 		string SQL="SELECT * FROM TEMPACTEXP LEFT OUTER " +
 			" JOIN  SHEET ON (TEMPACTEXP.SHEET = SHEET.ID)" +
-			"  AND (SHEET.STATUS<>'U') " +
-			" WHERE TEMPACTEXP.EMPLOYEE="+CommonFunction.SqlInteger(UID)+" AND TEMPACTEXP.ID='" + CommonFunction.SqlText(ID) + "'";
+			" WHERE (SHEET.STATUS IS NULL OR SHEET.STATUS<>'U') " +
+			" AND TEMPACTEXP.EMPLOYEE="+CommonFunction.SqlInteger(UID)+" AND TEMPACTEXP.ID='" + CommonFunction.SqlText(ID) + "'";
 		return TWDatabase.ReadDataToReader(SQL);
 	}
 

@@ -47,6 +47,11 @@ namespace Privotia.TrackIT.TrackITComponent
 
 		#region Database Helpers
 		/// <summary>
+		/// While set, ReadDataToObject and ExecuteSQL run on its connection inside it (Trans.UpdateBulkTime)
+		/// </summary>
+		[ThreadStatic] public static SqlTransaction m_Transaction;
+
+		/// <summary>
 		/// Executes the SELECT SQL string to the database to return a data reader of the result.
 		/// </summary>
 		/// <param name="strSQL"></param>
@@ -161,13 +166,14 @@ namespace Privotia.TrackIT.TrackITComponent
 		public static object ReadDataToObject(string strSQL, params SqlParameter[] parameters)
 		{
 
-			SqlConnection DB = OpenDatabase();
+			SqlConnection DB = (m_Transaction != null) ? m_Transaction.Connection : OpenDatabase();
 			SqlCommand Cmd;
 			object Obj = null;
 			try
 			{
 				Cmd = DB.CreateCommand();
-				DB.Open();
+				if (m_Transaction == null) DB.Open();
+				Cmd.Transaction = m_Transaction;
 				Cmd.CommandText = strSQL;
 				AddParameters(Cmd, parameters);
 				Obj = Cmd.ExecuteScalar();
@@ -179,7 +185,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			}
 			finally
 			{
-				if (DB != null) DB.Close();
+				if (DB != null && m_Transaction == null) DB.Close();
 			}
 			return Obj;
 		}
@@ -204,20 +210,21 @@ namespace Privotia.TrackIT.TrackITComponent
 		/// <returns></returns>
 		public static int ExecuteSQL(string strSQL, params SqlParameter[] parameters)
 		{
-			SqlConnection DB = OpenDatabase();
+			SqlConnection DB = (m_Transaction != null) ? m_Transaction.Connection : OpenDatabase();
 			SqlCommand Cmd;
 			int iNumRecords=1;
 			try
 			{
 				Cmd = DB.CreateCommand();
-				DB.Open();
+				if (m_Transaction == null) DB.Open();
+				Cmd.Transaction = m_Transaction;
 				Cmd.CommandText = strSQL;
 				AddParameters(Cmd, parameters);
 				iNumRecords = Cmd.ExecuteNonQuery();
 			}
 			finally
 			{
-				DB.Close();
+				if (m_Transaction == null) DB.Close();
 			}
 			return iNumRecords;
 		}

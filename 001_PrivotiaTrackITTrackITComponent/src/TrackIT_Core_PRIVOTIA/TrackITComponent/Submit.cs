@@ -3,6 +3,7 @@ namespace Privotia.TrackIT.TrackITComponent
 	using System.ComponentModel;
 	using System.Data.SqlClient;
 	using System;
+	using System.Globalization;
 
 /// <summary>
 ///Class methods are used to control the submission of time and expenses to workflow.  
@@ -155,10 +156,10 @@ namespace Privotia.TrackIT.TrackITComponent
 			strSQL = "INSERT INTO TRANS VALUES (" + iNewID.ToString() + " , " + iProjectID.ToString()
 						+ " , " + iTaskID.ToString() + " , " + iEmployeeID.ToString()
 						+ " , " + iGroupID.ToString() + " ,'" + dDate.ToString(m_SQLDateFormat) + "' , '" + EscapeSql(strStart) + "' , '" + EscapeSql(strStop) + "' , "
-						+ dTotal.ToString() + " , '" + EscapeSql(strDesc) + "' , 'T' , "
+						+ dTotal.ToString(CultureInfo.InvariantCulture) + " , '" + EscapeSql(strDesc) + "' , 'T' , "
 						+ (bBilled ? "'T','" : "'F','") + (bApproved ? "T'," : "F',")
-						+ dEmpRate.ToString() + " , " + dEmpCost.ToString() + " , " + dProRate.ToString() + " , "	
-						+ dOTCost.ToString() + " , " + dOTRate.ToString() + " , " + iRateID.ToString() + " , "  
+						+ dEmpRate.ToString(CultureInfo.InvariantCulture) + " , " + dEmpCost.ToString(CultureInfo.InvariantCulture) + " , " + dProRate.ToString(CultureInfo.InvariantCulture) + " , "	
+						+ dOTCost.ToString(CultureInfo.InvariantCulture) + " , " + dOTRate.ToString(CultureInfo.InvariantCulture) + " , " + iRateID.ToString() + " , "  
 						+ iCostID.ToString() + " , " + iOTCostID.ToString() + " , " + iOTRateID.ToString()
 						+ (bError ? ",'T','" : ",'F','") + (bWasLinked ? "T','" : "F','") + EscapeSql(strOutside) + "');";
 
@@ -186,6 +187,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			}
 			else
 			{
+				dtaRead.Close();	// the connection takes one command at a time
 				cmd.CommandText = "SELECT PRORATE FROM TASK WHERE ID=" + iTaskID.ToString();
 				object objProRate = cmd.ExecuteScalar();
 				dProRate = (objProRate == null ? 0.0 : (double)objProRate);
@@ -266,7 +268,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			catch(Exception)
 			{
 				cmd.Transaction.Rollback();
-				//ignore
+				throw;
 			}
 			finally
 			{
@@ -361,7 +363,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			catch(Exception)
 			{
 				cmd.Transaction.Rollback();
-				//ignore
+				throw;
 			}
 			finally
 			{
@@ -428,7 +430,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			catch(Exception)
 			{
 				cmd.Transaction.Rollback();
-				//ignore
+				throw;
 			}
 			finally
 			{
@@ -514,7 +516,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			catch(Exception)
 			{
 				cmd.Transaction.Rollback();
-				//ignore
+				throw;
 			}
 			finally
 			{
@@ -532,8 +534,8 @@ namespace Privotia.TrackIT.TrackITComponent
 			string strSQL;
 			strSQL = "INSERT INTO ACTEXP VALUES (" + iNewID.ToString() + " , " + iProjectID.ToString() 
 				+ " , " + iEmployeeID.ToString() + " , " + iGroupID.ToString() + " ,'" + dDate.ToString(m_SQLDateFormat) + "' , '" + EscapeSql(strPurOrd) 
-				+ "' , '" + EscapeSql(strInvNum) + "' , " + dAmount.ToString() + " , " + dMarkup.ToString() + " , "
-				+ dFixed.ToString() + " , " + dTax1.ToString() + " , " + dTax2.ToString() + " ,'" + EscapeSql(strDesc)
+				+ "' , '" + EscapeSql(strInvNum) + "' , " + dAmount.ToString(CultureInfo.InvariantCulture) + " , " + dMarkup.ToString(CultureInfo.InvariantCulture) + " , "
+				+ dFixed.ToString(CultureInfo.InvariantCulture) + " , " + dTax1.ToString(CultureInfo.InvariantCulture) + " , " + dTax2.ToString(CultureInfo.InvariantCulture) + " ,'" + EscapeSql(strDesc)
 				+ "' , '" + EscapeSql(strReqRei) + "' , '" + EscapeSql(strBillable)
 				+ "' , " + (bBilled ? "'T','" : "'F','")  
 				+ (bApproved ? "T'," : "F',")
@@ -572,8 +574,8 @@ namespace Privotia.TrackIT.TrackITComponent
 
 			if (strMaxUnit == "H" || strMaxUnit == "D")
 			{
-				strSQL = "SELECT TOP 1 (SELECT FLOOR(ISNULL(SUM(TOTAL),0)/" + dWorkAmount.ToString();
-				strSQL += ")*" + dAmount.ToString();
+				strSQL = "SELECT TOP 1 (SELECT FLOOR(ISNULL(SUM(TOTAL),0)/" + dWorkAmount.ToString(CultureInfo.InvariantCulture);
+				strSQL += ")*" + dAmount.ToString(CultureInfo.InvariantCulture);
 				strSQL += " FROM TRANS WHERE EMPLOYEE=" + iEmployeeID.ToString();
 				strSQL += " AND PROJECT<>99";
 				strSQL += " AND [DATE]>='" + dtStart.ToString(m_SQLDateFormat) + "'";
@@ -602,8 +604,8 @@ namespace Privotia.TrackIT.TrackITComponent
 				strSQL += ")";
 				if (bIncludeTempTrans)
 				{
-					strSQL += " + (SELECT FLOOR(ISNULL(SUM(TOTAL),0)/" + dWorkAmount.ToString();
-					strSQL += ")*" + dAmount.ToString();
+					strSQL += " + (SELECT FLOOR(ISNULL(SUM(TOTAL),0)/" + dWorkAmount.ToString(CultureInfo.InvariantCulture);
+					strSQL += ")*" + dAmount.ToString(CultureInfo.InvariantCulture);
 					strSQL += " FROM TEMPTRANS WHERE EMPLOYEE=" + iEmployeeID.ToString();
 					strSQL += " AND PROJECT<>99";
 					strSQL += " AND [DATE]>='" + dtFrom.ToString(m_SQLDateFormat) + "'";
@@ -615,7 +617,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			}
 			else
 			{
-				strSQL = "SELECT " + (dWorkAmount * dAmount).ToString();
+				strSQL = "SELECT " + (dWorkAmount * dAmount).ToString(CultureInfo.InvariantCulture);
 			}
 			strSQL = strSQL + " - (SELECT ISNULL(SUM(TOTAL),0) FROM TRANS WHERE EMPLOYEE=" + iEmployeeID.ToString();
 			strSQL += " AND TASK=" + iTaskID.ToString() + " AND PROJECT=99";
@@ -636,7 +638,7 @@ namespace Privotia.TrackIT.TrackITComponent
 					dAdjusted = dAdjusted - (dAccruedTime - dMaxAmount);
 					dAccruedTime = dMaxAmount;	//don't let accrued time exceed max amount
 					 
-					strSQL = "UPDATE EMPLOYEETIMATTACC SET ADJUSTMENT=" + dAdjusted.ToString();
+					strSQL = "UPDATE EMPLOYEETIMATTACC SET ADJUSTMENT=" + dAdjusted.ToString(CultureInfo.InvariantCulture);
 					strSQL += " WHERE TASK=" + iTaskID.ToString();
 					strSQL += " AND EMPLOYEE=" + iEmployeeID.ToString();
 					TWDatabase.ExecuteSQL(strSQL);
@@ -767,13 +769,14 @@ namespace Privotia.TrackIT.TrackITComponent
 			{
 				bMaxExceeded = false;
 				row["AccrualTime"] = CalculateAccrualTime(iEmployee,(int)row["TASK"],iTARule,
-					false,((DateTime)row["START"]).ToOADate(),DateTime.Parse("12/31/2100").ToOADate(),
+					false,((DateTime)row["START"]).ToOADate(),new DateTime(2100, 12, 31).ToOADate(),
 					ref bMaxExceeded,Conn);
 				row["String"] = ((double)row["AccrualTime"]).ToString("F2") + " available hours left for  " 
 					+row["TASNAME"] + " starting from " 
 					+ ((DateTime)row["START"]).ToLongDateString();
 
 			}
+			Conn.Close();
 			return tableAccrual;
 		}
 
@@ -802,11 +805,13 @@ namespace Privotia.TrackIT.TrackITComponent
 					{
 						string sTaskName = (string)dtaRead[2];
 						dtaRead.Close();
+						Conn.Close();
 						return sTaskName;
 					}
 				}
 			}
 			dtaRead.Close();
+			Conn.Close();
 			return null;
 		}
 	}

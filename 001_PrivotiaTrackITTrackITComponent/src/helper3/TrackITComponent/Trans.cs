@@ -5,6 +5,7 @@ using System.Data;
 using System.Collections;
 using System.Web;
 using System.Threading;
+using System.Globalization;
 namespace Privotia.TrackIT.TrackITComponent
 {
 	/// <summary>
@@ -61,10 +62,10 @@ namespace Privotia.TrackIT.TrackITComponent
 		public static SqlDataReader GetAllTransForUser1(string strUID, DateTime dtStart, DateTime dtStop)
 		{
 			string strSQL1, strSQL2, strSQL3;
-			strSQL1 = "SELECT TEMPTRANS.[ID], PROJECT.NAME AS ProjectName, TASK.NAME AS TaskName,  CONVERT(nvarchar,TEMPTRANS.[DATE],101), TEMPTRANS.START, TEMPTRANS.STOP, TEMPTRANS.TOTAL, TEMPTRANS.[DESC], OVERTIME_1.NAME AS cost, OVERTIME.NAME AS wage, SHEET   , SHEET.STATUS as STATUS FROM TEMPTRANS LEFT OUTER JOIN PROJECT ON TEMPTRANS.PROJECT = PROJECT.ID LEFT OUTER JOIN TASK ON TEMPTRANS.TASK = TASK.ID LEFT OUTER JOIN ASSIGNOT ON TEMPTRANS.PROJECT = ASSIGNOT.PROJECT AND TEMPTRANS.TASK = ASSIGNOT.TASK AND TEMPTRANS.EMPLOYEE = ASSIGNOT.EMPLOYEE AND TEMPTRANS.OTCOSTID = ASSIGNOT.OVERTIME LEFT OUTER JOIN OVERTIME ON ASSIGNOT.OVERTIME = OVERTIME.ID LEFT OUTER JOIN ASSIGNOT ASSIGNOT_1 ON TEMPTRANS.PROJECT = ASSIGNOT_1.PROJECT AND TEMPTRANS.TASK = ASSIGNOT_1.TASK AND TEMPTRANS.EMPLOYEE = ASSIGNOT_1.EMPLOYEE AND TEMPTRANS.OTRATEID = ASSIGNOT_1.OVERTIME LEFT OUTER JOIN OVERTIME OVERTIME_1 ON ASSIGNOT_1.OVERTIME = OVERTIME_1.ID  LEFT OUTER JOIN SHEET ON TEMPTRANS.SHEET = SHEET.ID WHERE TEMPTRANS.EMPLOYEE = " + strUID + " AND TEMPTRANS.[DATE]>='" + dtStart.ToString("yyyyMMdd") + "' AND TEMPTRANS.[DATE]<='" + dtStop.ToString("yyyyMMdd") + "' ";
+			strSQL1 = "SELECT TEMPTRANS.[ID], PROJECT.NAME AS ProjectName, TASK.NAME AS TaskName,  CONVERT(nvarchar,TEMPTRANS.[DATE],101) AS [DATE], TEMPTRANS.START, TEMPTRANS.STOP, TEMPTRANS.TOTAL, TEMPTRANS.[DESC], OVERTIME_1.NAME AS cost, OVERTIME.NAME AS wage, SHEET   , SHEET.STATUS as STATUS FROM TEMPTRANS LEFT OUTER JOIN PROJECT ON TEMPTRANS.PROJECT = PROJECT.ID LEFT OUTER JOIN TASK ON TEMPTRANS.TASK = TASK.ID LEFT OUTER JOIN ASSIGNOT ON TEMPTRANS.PROJECT = ASSIGNOT.PROJECT AND TEMPTRANS.TASK = ASSIGNOT.TASK AND TEMPTRANS.EMPLOYEE = ASSIGNOT.EMPLOYEE AND TEMPTRANS.OTCOSTID = ASSIGNOT.OVERTIME LEFT OUTER JOIN OVERTIME ON ASSIGNOT.OVERTIME = OVERTIME.ID LEFT OUTER JOIN ASSIGNOT ASSIGNOT_1 ON TEMPTRANS.PROJECT = ASSIGNOT_1.PROJECT AND TEMPTRANS.TASK = ASSIGNOT_1.TASK AND TEMPTRANS.EMPLOYEE = ASSIGNOT_1.EMPLOYEE AND TEMPTRANS.OTRATEID = ASSIGNOT_1.OVERTIME LEFT OUTER JOIN OVERTIME OVERTIME_1 ON ASSIGNOT_1.OVERTIME = OVERTIME_1.ID  LEFT OUTER JOIN SHEET ON TEMPTRANS.SHEET = SHEET.ID WHERE TEMPTRANS.EMPLOYEE = " + strUID + " AND TEMPTRANS.[DATE]>='" + dtStart.ToString("yyyyMMdd") + "' AND TEMPTRANS.[DATE]<='" + dtStop.ToString("yyyyMMdd") + "' ";
 
-			strSQL2 = "SELECT TRANS.[ID], PROJECT.NAME AS ProjectName,TASK.NAME AS TaskName,  CONVERT(nvarchar,TRANS.[DATE],101), TRANS.START, TRANS.STOP, TRANS.TOTAL, TRANS.[DESC], OVERTIME_1.NAME AS cost, OVERTIME.NAME AS wage FROM TRANS LEFT OUTER JOIN PROJECT ON TRANS.PROJECT = PROJECT.ID LEFT OUTER JOIN TASK ON TRANS.TASK = TASK.ID LEFT OUTER JOIN ASSIGNOT ON TRANS.PROJECT = ASSIGNOT.PROJECT AND TRANS.TASK = ASSIGNOT.TASK AND TRANS.EMPLOYEE = ASSIGNOT.EMPLOYEE AND TRANS.OTRATE = ASSIGNOT.OVERTIME  LEFT OUTER JOIN OVERTIME ON ASSIGNOT.OVERTIME = OVERTIME.ID LEFT OUTER JOIN ASSIGNOT ASSIGNOT_1 ON TRANS.PROJECT = ASSIGNOT_1.PROJECT AND TRANS.TASK = ASSIGNOT_1.TASK AND TRANS.EMPLOYEE = ASSIGNOT_1.EMPLOYEE AND TRANS.OTCOST = ASSIGNOT_1.OVERTIME LEFT OUTER JOIN OVERTIME OVERTIME_1 ON ASSIGNOT_1.OVERTIME = OVERTIME_1.ID WHERE TRANS.EMPLOYEE = " + strUID + " AND TRANS.DATE>='" + dtStart.ToString("yyyyMMdd") + "' AND TRANS.DATE<='" + dtStop.ToString("yyyyMMdd") + "' ";
-			strSQL3 = " SELECT [ID] , ProjectName AS project , TaskName AS task , [DATE] as [date] ,   (SUBSTRING(START ,1,2)+':'+SUBSTRING(START,3,2)) AS start ,  (SUBSTRING(STOP ,1,2)+':'+SUBSTRING(STOP,3,2)) AS stop ,  TOTAL AS duration , cost,  wage, SHEET ,  STATUS , [DESC] as description ,  FROM ( " + strSQL1 + " UNION ALL  " + strSQL2 + " )  DERIVEDTBL ORDER BY [date] , start ";
+			strSQL2 = "SELECT TRANS.[ID], PROJECT.NAME AS ProjectName,TASK.NAME AS TaskName,  CONVERT(nvarchar,TRANS.[DATE],101) AS [DATE], TRANS.START, TRANS.STOP, TRANS.TOTAL, TRANS.[DESC], OVERTIME_1.NAME AS cost, OVERTIME.NAME AS wage, NULL AS SHEET, NULL AS STATUS FROM TRANS LEFT OUTER JOIN PROJECT ON TRANS.PROJECT = PROJECT.ID LEFT OUTER JOIN TASK ON TRANS.TASK = TASK.ID LEFT OUTER JOIN ASSIGNOT ON TRANS.PROJECT = ASSIGNOT.PROJECT AND TRANS.TASK = ASSIGNOT.TASK AND TRANS.EMPLOYEE = ASSIGNOT.EMPLOYEE AND TRANS.OTRATE = ASSIGNOT.OVERTIME  LEFT OUTER JOIN OVERTIME ON ASSIGNOT.OVERTIME = OVERTIME.ID LEFT OUTER JOIN ASSIGNOT ASSIGNOT_1 ON TRANS.PROJECT = ASSIGNOT_1.PROJECT AND TRANS.TASK = ASSIGNOT_1.TASK AND TRANS.EMPLOYEE = ASSIGNOT_1.EMPLOYEE AND TRANS.OTCOST = ASSIGNOT_1.OVERTIME LEFT OUTER JOIN OVERTIME OVERTIME_1 ON ASSIGNOT_1.OVERTIME = OVERTIME_1.ID WHERE TRANS.EMPLOYEE = " + strUID + " AND TRANS.DATE>='" + dtStart.ToString("yyyyMMdd") + "' AND TRANS.DATE<='" + dtStop.ToString("yyyyMMdd") + "' ";
+			strSQL3 = " SELECT [ID] , ProjectName AS project , TaskName AS task , [DATE] as [date] ,   (SUBSTRING(START ,1,2)+':'+SUBSTRING(START,3,2)) AS start ,  (SUBSTRING(STOP ,1,2)+':'+SUBSTRING(STOP,3,2)) AS stop ,  TOTAL AS duration , cost,  wage, SHEET ,  STATUS , [DESC] as description FROM ( " + strSQL1 + " UNION ALL  " + strSQL2 + " )  DERIVEDTBL ORDER BY [date] , start ";
 
 			return TWDatabase.ReadDataToReader(strSQL3);
 		}
@@ -368,7 +369,7 @@ namespace Privotia.TrackIT.TrackITComponent
 
 			if(Start == "" || Stop == "")
 			{
-				int result = Trans.CalculateStartStop(UID,"",dtDate,dTotal,ref strStart,ref strStop, strDayStart);
+				int result = Trans.CalculateStartStop(UID,id.ToString(),dtDate,dTotal,ref strStart,ref strStop, strDayStart);
 				if(result != 1)
 				{
 					//there is error, do not proceed
@@ -406,15 +407,15 @@ namespace Privotia.TrackIT.TrackITComponent
 					strSQL +="  SHEET = '"+sheet.ToString() + "'  , ";
 				}
 
-				strSQL +=" PROJECT = "+PID+
-					" , TASK = "+TID+
-					" , EMPLOYEE = "+UID+
+				strSQL +=" PROJECT = "+CommonFunction.SqlInteger(PID)+
+					" , TASK = "+CommonFunction.SqlInteger(TID)+
+					" , EMPLOYEE = "+CommonFunction.SqlInteger(UID)+
 					" , [DATE] = '"+dtDate.ToString("yyyyMMdd")+"' "+
 					" , START = '"+strStart+"'"+
 					" , STOP = '"+strStop+"'"+
 					" , TOTAL = "+ Duration +
-					" , OTCOSTID = " + ((bCTC)?COST:"1") +
-					" , OTRATEID = " + RATE;
+					" , OTCOSTID = " + ((bCTC)?CommonFunction.SqlInteger(COST):"1") +
+					" , OTRATEID = " + CommonFunction.SqlInteger(RATE);
 
 				//Add in DESC
 				strDesc = DESC;
@@ -711,19 +712,19 @@ namespace Privotia.TrackIT.TrackITComponent
 				iProjectID + " , " +
 				iTaskID + " , " +
 				UID + " , " +
-				iGroupID + " ,' " +
+				iGroupID + " ,'" +
 				strDate + "' , '" +
 				strStart + "' , '" +
 				strStop + "' , " +
-				dTotal + " , " +
-				strDesc + " , 'T' , " +
+				dTotal.ToString(CultureInfo.InvariantCulture) + " , '" +
+				strDesc.Replace("'", "''") + "' , 'T' , " +
 				(bBilled?"'T','":"'F','") +
-				(bApproved?"'T','":"'F','") +
-				dEmpRate +" , " +
-				dEmpCost + " , " +
-				dProRate + " , " +
-				dOTCost + " , " +
-				dOTRate +	" , " +
+				(bApproved?"T',":"F',") +
+				dEmpRate.ToString(CultureInfo.InvariantCulture) +" , " +
+				dEmpCost.ToString(CultureInfo.InvariantCulture) + " , " +
+				dProRate.ToString(CultureInfo.InvariantCulture) + " , " +
+				dOTCost.ToString(CultureInfo.InvariantCulture) + " , " +
+				dOTRate.ToString(CultureInfo.InvariantCulture) +	" , " +
 				iRateID + " , " +
 				iCostID + " , " +
 				iOTCostID + " , " +
@@ -859,13 +860,15 @@ namespace Privotia.TrackIT.TrackITComponent
 			// Retrieve group, wage, charge, rate data
 			//
 			SqlDataReader trd = GetGroupWageChargeFromEmployee(conn,UID);
+			trd.Read();
 			int iGroup = (int)trd["GROUP"];
 			int iCost = (int)trd["WAGE"];
-			double dCost = (int)trd["COST"];
+			double dCost = (double)trd["COST"];
 			int iRate = (int)trd["CHARGE"];
-			double dRate = (int)trd["RATE"];
+			double dRate = (double)trd["RATE"];
+			trd.Close();
 
-			strSQL = "SELECT *,OVERTIME.PRORATE AS COMPRO,  OVERTIME_1.PRORATE AS CLIPRO, FROM TEMPTRANS  LEFT OUTER JOIN OVERTIME ON  OVERTIME.ID=OTCOSTID  LEFT OUTER JOIN OVERTIME OVERTIME_1 ON  OVERTIME.ID=OTRATEID  WHERE EMPLOYEE=" + UID + " AND SHEET='"+strGUID+"' AND DATE>='" + START + "' AND DATE<='" + STOP + "'";			
+			strSQL = "SELECT *,OVERTIME.PRORATE AS COMPRO,  OVERTIME_1.PRORATE AS CLIPRO FROM TEMPTRANS  LEFT OUTER JOIN OVERTIME ON  OVERTIME.ID=OTCOSTID  LEFT OUTER JOIN OVERTIME OVERTIME_1 ON  OVERTIME_1.ID=OTRATEID  WHERE EMPLOYEE=" + UID + " AND SHEET='"+strGUID+"' AND DATE>='" + START + "' AND DATE<='" + STOP + "'";			
 			trd = TWDatabase.ReadDataToReader(strSQL);
 			while(trd.Read())
 			{
@@ -874,8 +877,8 @@ namespace Privotia.TrackIT.TrackITComponent
 				string strDesc = trd.GetString(trd.GetOrdinal("DESC"));		
 				int iProjID = trd.GetInt32(trd.GetOrdinal("PROJECT"));
 				int iTaskID = trd.GetInt32(trd.GetOrdinal("TASK"));
-				int iOTCost = trd.GetInt32(trd.GetOrdinal("OTRATEID"));
-				int iOTRate = trd.GetInt32(trd.GetOrdinal("OTCOSTID"));
+				int iOTCost = trd.GetInt32(trd.GetOrdinal("OTCOSTID"));
+				int iOTRate = trd.GetInt32(trd.GetOrdinal("OTRATEID"));
 				double dCompRate = trd.GetDouble(trd.GetOrdinal("COMPRO"));
 				double dCliRate = trd.GetDouble(trd.GetOrdinal("CLIPRO"));
 
@@ -890,7 +893,7 @@ namespace Privotia.TrackIT.TrackITComponent
 				timeLong = (Convert.ToInt32(strTime.Substring(0,2))*60+Convert.ToInt32(strTime.Substring(2,2)))*(long)1E7;
 				DateTime dtStop = new DateTime(timeLong);
 
-				double dTotal = dtStop.Subtract(dtStart).TotalSeconds;
+				double dTotal = dtStop.Subtract(dtStart).TotalSeconds / 60;	// hours: the times above hold minutes as seconds
 												
 				//
 				// Calculate ProRate
@@ -917,7 +920,7 @@ namespace Privotia.TrackIT.TrackITComponent
 				//
 				// Generate custom fields
 				//
-				strSQL = "SELECT NAME,VALUE FROM TEMPCUSTOM WHERE ID='" + strGUID + "'";
+				strSQL = "SELECT NAME,VALUE FROM TEMPCUSTOM WHERE ID='" + trd["ID"] + "'";
 				SqlDataReader trc = TWDatabase.ReadDataToReader(strSQL);
 				while(trc.Read())
 				{
@@ -942,8 +945,8 @@ namespace Privotia.TrackIT.TrackITComponent
 		/// <returns></returns>
 		public static SqlDataReader GetGroupWageChargeFromEmployee(SqlConnection sqlCon, string UID)
 		{
-			string strSQL = "SELECT [GROUP], WAGE, CHARGE, RATE.AMOUNT AS RATE,RATE_1.AMOUNT.AMOUNT AS COST  FROM EMPLOYEE LEFT OUTER JOIN " +
-					" RATE ON RATE.ID = CHARGE  OUTER JOIN RATE RATE_1  ON RATE_1.ID= WAGE  WHERE ID=" + UID;
+			string strSQL = "SELECT [GROUP], WAGE, CHARGE, RATE.AMOUNT AS RATE,RATE_1.AMOUNT AS COST  FROM EMPLOYEE LEFT OUTER JOIN " +
+					" RATE ON RATE.ID = CHARGE  LEFT OUTER JOIN RATE RATE_1  ON RATE_1.ID= WAGE  WHERE EMPLOYEE.ID=" + UID;
 			SqlDataReader trd = TWDatabase.ReadDataToReader(strSQL);
 			return trd;
 		}
@@ -1169,6 +1172,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			conn.Open();		
 			SqlCommand cmd	= new SqlCommand();
 			cmd.Transaction = conn.BeginTransaction();
+			TWDatabase.m_Transaction = cmd.Transaction;	// the deletes and adds below run in it
 			
 			try
 			{
@@ -1256,6 +1260,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			}
 			finally
 			{
+				TWDatabase.m_Transaction = null;
 				conn.Close();	
 			}
 			return 1;
@@ -1275,7 +1280,7 @@ namespace Privotia.TrackIT.TrackITComponent
 		private static string GetSQLForTransOverlapCheck(string strDate, string strStart, string strStop, string strUID, string sTable, object oGuid)
 		{	
 			//
-			// Check Overlapping time: start or stop lies strictly inside an existing entry
+			// Check Overlapping time: the slot and an existing entry share some time
 			//
 			string strSQL = "";//return empty string;
 			strSQL = "SELECT COUNT(START)";
@@ -1284,11 +1289,9 @@ namespace Privotia.TrackIT.TrackITComponent
 			strSQL +=" WHERE DATE='";
 			strSQL +=strDate;
 			strSQL+="' AND EMPLOYEE="+strUID;
-			strSQL+=" AND (('"+strStart;
-			strSQL+="'>START AND '"+strStart;
-			strSQL+="'<STOP) OR ('"+strStop;
-			strSQL+="'>START AND '"+strStop;
-			strSQL+="'<STOP))";
+			strSQL+=" AND '"+strStart;
+			strSQL+="'<STOP AND '"+strStop;
+			strSQL+="'>START";
 
 			if(oGuid != null)
 			{
