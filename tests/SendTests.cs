@@ -106,6 +106,10 @@ namespace Privotia.TrackIT.Tests
 			client.Post("ckbT", null, "txtExpenseTitle", strTitle, "ErrorMsg", "", "cmdSend", "Submit");
 			Assert.False(string.IsNullOrEmpty(ExpenseTests.Value(client.Html, "ErrorMsg")));
 			Assert.Equal(0, SiteClient.Scalar("SELECT COUNT(ID) FROM TEMPACTEXP WHERE EMPLOYEE=1 AND SHEET<>'" + Guid.Empty + "' AND " + Range));
+
+			// a title with an apostrophe is stored as typed
+			client.Post("ckbT", "on", "txtTimesheetTitle", "Send test John's time", "txtExpenseTitle", "Send test expenses", "ErrorMsg", "", "cmdSend", "Submit");
+			Assert.Equal(1, SiteClient.Scalar("SELECT COUNT(ID) FROM SHEET WHERE TITLE='Send test John''s time'"));
 		}
 
 		[Fact]

@@ -67,6 +67,10 @@ namespace Privotia.TrackIT.Tests
 			Assert.NotNull(strRow);
 			foreach (string strCell in new string[] {"11/02/2026", "Mobile App", "Testing", "09:00", "10:30", "1.50"})
 				Assert.Contains(">" + strCell + "<", strRow);
+
+			// an apostrophe is kept as typed
+			Assert.Equal("", ErrorMsg(Save(Timer(), "11/2/2026", "11:00", "12:00", "1:00", "Time test John's")));
+			Assert.Equal(1, SiteClient.Scalar("SELECT COUNT(*) FROM TEMPTRANS WHERE EMPLOYEE=1 AND [DATE]='20261102' AND [DESC]='Time test John''s'"));
 		}
 
 		[Fact]
@@ -151,9 +155,9 @@ namespace Privotia.TrackIT.Tests
 
 			// with only a duration, the only entry of the day starts again at the day start
 			client.Get("timer.aspx?id=" + strID);
-			client.Post("txtStart", "", "txtStop", "", "txtDuration", "3:00", "cmdSave", "Save");
+			client.Post("txtStart", "", "txtStop", "", "txtDuration", "3:00", "txtDescription", "Time test John's edit", "cmdSave", "Save");
 			Assert.Equal("", ErrorMsg(client));
-			Assert.Equal("0800-1100", Entry("Time test edited", "START + '-' + STOP"));
+			Assert.Equal("0800-1100", Entry("Time test John''s edit", "START + '-' + STOP"));
 		}
 
 		[Fact]

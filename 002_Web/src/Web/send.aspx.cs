@@ -63,7 +63,7 @@ namespace Privotia.TrackIT.Web
 					hidden_if_exceed.Value = "";
 					Submit sub = new Submit( );
 					Guid sGuid = new Guid(System.Guid.NewGuid().ToString());
-					sub.SubmitTimeToWorkflow( Convert.ToInt32(init.m_strUID), DateTime.Parse(txtTFrom.Text), DateTime.Parse(txtTTo.Text), TWDatabase.FixDBString(txtTimesheetTitle.Text), ref sGuid );
+					sub.SubmitTimeToWorkflow( Convert.ToInt32(init.m_strUID), DateTime.Parse(txtTFrom.Text), DateTime.Parse(txtTTo.Text), txtTimesheetTitle.Text, ref sGuid );
 					FreshFrames();
 				}
 			}
@@ -177,7 +177,7 @@ namespace Privotia.TrackIT.Web
 				Guid sGuid = new Guid(System.Guid.NewGuid().ToString());
 
 				sub.SubmitExpenseToWorkflow( Convert.ToInt32(init.m_strUID), DateTime.Parse(txtEFrom.Text),
-					DateTime.Parse(txtETo.Text), TWDatabase.FixDBString(txtExpenseTitle.Text), ref sGuid );
+					DateTime.Parse(txtETo.Text), txtExpenseTitle.Text, ref sGuid );
 			}
 			catch(Exception ex)
 			{
@@ -288,7 +288,7 @@ namespace Privotia.TrackIT.Web
 			try
 			{
 				sub.SubmitTimeToWorkflow( Convert.ToInt32(init.m_strUID), DateTime.Parse(txtTFrom.Text),
-					DateTime.Parse(txtTTo.Text), TWDatabase.FixDBString(txtTimesheetTitle.Text), ref sGuid );
+					DateTime.Parse(txtTTo.Text), txtTimesheetTitle.Text, ref sGuid );
 			}
 			catch(System.Exception ex)
 			{

@@ -371,7 +371,7 @@ namespace Privotia.TrackIT.Web
 						   strFinalTotal,
 						   cboComCO.SelectedItem==null ? " -1" : cboComCO.SelectedItem.Value,
 						   cboCliCO.SelectedItem==null ? " -1" : cboCliCO.SelectedItem.Value,
-						   TWDatabase.FixDBString(txtDescription.Text ),
+						   txtDescription.Text,
 						   init.m_strucEmpPrefs.DAYSTART, ckbCTC.Checked);
 
 					if(iRes == -1)
@@ -398,7 +398,7 @@ namespace Privotia.TrackIT.Web
 						strFinalTotal,
 						cboComCO.SelectedItem==null ? "-1" : cboComCO.SelectedItem.Value,
 						cboCliCO.SelectedItem==null ? "-1" : cboCliCO.SelectedItem.Value,
-						TWDatabase.FixDBString( txtDescription.Text),
+						txtDescription.Text,
 						init.m_strucEmpPrefs.DAYSTART ,ckbCTC.Checked);
 
 					if(iunRes != 1)
