@@ -7,7 +7,7 @@
 set -eu
 top=$(cd "$(dirname "$0")" && pwd)
 run=$top/.run
-site=$top/002_Web/site
+site=$top/TrackITWeb/site
 pgbin=$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -n 1)
 standin=$top/stubs/SqlServer/bin/Release/net10.0/SqlServer.dll
 # the cluster lives where the postgres user can reach it, whatever folder the checkout is in
@@ -32,8 +32,8 @@ if [ "${1:-}" = "stop" ]; then
 fi
 
 # build if needed
-if [ ! -f "$site/bin/TrackITWeb.dll" ] || [ -n "$(find "$top/001_PrivotiaTrackITTrackITComponent/src" "$top/002_Web/src" -newer "$site/bin/TrackITWeb.dll" -print -quit)" ]; then
-	dotnet build -c Release -v q -nologo "$top/002_Web/TrackITWeb.csproj"
+if [ ! -f "$site/bin/TrackITWeb.dll" ] || [ -n "$(find "$top/TrackITComponent/src" "$top/TrackITWeb/src" -newer "$site/bin/TrackITWeb.dll" -print -quit)" ]; then
+	dotnet build -c Release -v q -nologo "$top/TrackITWeb/TrackITWeb.csproj"
 fi
 if [ ! -f "$standin" ] || [ -n "$(find "$top/stubs/SqlServer" -name '*.cs' -newer "$standin" -print -quit)" ]; then
 	dotnet build -c Release -v q -nologo "$top/stubs/SqlServer/SqlServer.csproj"
@@ -57,7 +57,7 @@ for db in $(grep -o '<DATABASE[^>]*>[^<]*' "$site/database.xml" | sed 's/.*>//')
 		dotnet "$standin" --drop "$name"
 	fi
 	if ! runuser -u postgres -- psql -h 127.0.0.1 -U postgres -lqtA | cut -d'|' -f1 | grep -qx "$name"; then
-		files="$top/001_PrivotiaTrackITTrackITComponent/schema.sql"
+		files="$top/TrackITComponent/schema.sql"
 		[ $first = 1 ] && files="$files $top/stubs/sample.sql"
 		dotnet "$standin" --load "$name" $files
 	fi

@@ -7,7 +7,7 @@ top=$(cd "$(dirname "$0")" && pwd)
 cd "$top"
 
 dotnet build -c Release -v q -nologo tests/TrackITTests.csproj
-dotnet build -c Release -v q -nologo 002_Web/TrackITWeb.csproj
+dotnet build -c Release -v q -nologo TrackITWeb/TrackITWeb.csproj
 dotnet build -c Release -v q -nologo stubs/SqlServer/SqlServer.csproj
 
 started=0

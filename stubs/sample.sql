@@ -1,5 +1,5 @@
 -- Sample company data standing in for what Track-IT Pro's administrator program sets up.
--- Load it after 001_PrivotiaTrackITTrackITComponent/schema.sql into the sample company database.
+-- Load it after TrackITComponent/schema.sql into the sample company database.
 -- Dates are around December 2026 (today 2026-12-10), written yyyyMMdd as the code writes them.
 --
 -- Users (EMPLOYEE.USERID and PASSWORD hold Encryption.Encrypt of the plain text,
