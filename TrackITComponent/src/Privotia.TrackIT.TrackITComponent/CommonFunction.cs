@@ -10,7 +10,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			
 		}
 
-		public static string Xxxxx(string strIn)
+		public static string ProperCase(string strIn)
 		{
 			if (strIn == null || strIn.Length == 0)
 			{
@@ -19,10 +19,10 @@ namespace Privotia.TrackIT.TrackITComponent
 			return strIn.Substring(0,1).ToUpper() + strIn.Substring(1,strIn.Length - 1).ToLower();
 		}
 
-		public static string DecToTime(string dec, bool flag)
+		public static string DecToTime(string dec, bool bInsertColon)
 		{
 			string tmp = dec;
-			if(flag)
+			if(bInsertColon)
 			{
 				if (tmp.IndexOf(".") == -1)
 					tmp += ".0";
@@ -32,7 +32,7 @@ namespace Privotia.TrackIT.TrackITComponent
 				if (tmp.IndexOf(":") == -1)
 					tmp += ":0";
 			}
-			if(!flag)
+			if(!bInsertColon)
 			{
 				tmp =	tmp.Split(":".ToCharArray())[0] + "." + (Convert.ToInt32(tmp.Split(":".ToCharArray())[1])*100/60).ToString().PadLeft(2,'0');
 			}
@@ -44,10 +44,10 @@ namespace Privotia.TrackIT.TrackITComponent
 		}
 
 		
-		// removes or inserts the ":" depending on the flag 
-		public static string InsertColon(string src, bool flag)
+		// removes or inserts the ":" depending on bInsertColon
+		public static string InsertColon(string src, bool bInsertColon)
 		{
-			if(!flag)
+			if(!bInsertColon)
 			{
 				return (src.Split(":".ToCharArray())[0]).PadLeft(2,'0') + (src.Split(":".ToCharArray())[1]).PadLeft(2,'0');
 			}

@@ -18,11 +18,11 @@ namespace Privotia.TrackIT.TrackITComponent
 
 		public static string Encrypt(string str)
 		{
-			string sOutput = str.Trim();
+			string sInput = str.Trim();
 			string sReturnValue="";
 			int iKeyIndex = 0;
 
-			foreach (char cVar in sOutput)
+			foreach (char cVar in sInput)
 			{
 				sReturnValue = sReturnValue + (char)(cVar + m_iaEncryptionArray[iKeyIndex]);
 				iKeyIndex++;
@@ -30,7 +30,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			}
 
 			if(sReturnValue != null) return sReturnValue;
-			return sOutput;
+			return sInput;
 		}
 
 		public static string Decrypt(string str)

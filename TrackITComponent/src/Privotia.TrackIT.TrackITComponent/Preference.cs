@@ -144,7 +144,6 @@ namespace Privotia.TrackIT.TrackITComponent {
 
 		public static SqlDataReader GetEstimateRS (String UID) {
 			String strSELECT ;
-			SqlDataReader r;
 			
 			strSELECT =
 				  "SELECT ASSID , PROID, PRONAME, TASID, TASNAME, HOURS, ETC, SUM(ACTHOURS) AS ACTHOURS "
@@ -162,8 +161,7 @@ namespace Privotia.TrackIT.TrackITComponent {
 				+ " DERIVEDTBL "
 				+ "GROUP BY ASSID, PRONAME, PROID, TASID, TASNAME, HOURS, ETC"
 				+ " ORDER BY PRONAME, TASNAME";
-			r = TWDatabase.ReadDataToReader(strSELECT);
-			return r;
+			return TWDatabase.ReadDataToReader(strSELECT);
 		}
 		
 		/// <summary>
@@ -412,8 +410,8 @@ namespace Privotia.TrackIT.TrackITComponent {
 
 			try
 			{
-				Object oTag = TWDatabase.ReadDataToObject(strSelect);
-				return oTag==null ? "" : (string) oTag;
+				Object oName = TWDatabase.ReadDataToObject(strSelect);
+				return oName==null ? "" : (string) oName;
 				
 			}
 			catch (System.Exception )
@@ -836,10 +834,10 @@ namespace Privotia.TrackIT.TrackITComponent {
 		public static DataTable GetExpenseCategoryRS(string UID , DateTime dtStart ,DateTime dtStop)
 		{
 			double dblUnknown= 0;
-			string strTemp , strSelected , strSelect , strCatname ;
+			string strSaved , strUnsaved , strSelect , strCatname ;
 			
 			// querystring for saved exp
-			strTemp = "SELECT SUM(ACTEXP.AMOUNT) AS TOTAL,[GROUP].NAME AS CATNAME "
+			strSaved = "SELECT SUM(ACTEXP.AMOUNT) AS TOTAL,[GROUP].NAME AS CATNAME "
 				+ " FROM ACTEXP LEFT OUTER JOIN [GROUP] ON ACTEXP.[GROUP]=[GROUP].ID "
 				+ " WHERE  ACTEXP.EMPLOYEE=" + SqlLiteral(UID)
 				+ " AND ACTEXP.DATE>='" + dtStart.ToString("yyyyMMdd") 
@@ -847,7 +845,7 @@ namespace Privotia.TrackIT.TrackITComponent {
 				+ "'  GROUP BY [GROUP].NAME"
 				;
 			//querystring for unsaved exp
-			strSelected = "SELECT SUM(TEMPACTEXP.AMOUNT) AS TOTAL,[GROUP].NAME AS CATNAME "
+			strUnsaved = "SELECT SUM(TEMPACTEXP.AMOUNT) AS TOTAL,[GROUP].NAME AS CATNAME "
 				+ " FROM TEMPACTEXP LEFT OUTER JOIN [GROUP] ON TEMPACTEXP.[GROUP]=[GROUP].ID "
 				+ " WHERE  TEMPACTEXP.EMPLOYEE=" + SqlLiteral(UID)
 				+ " AND TEMPACTEXP.DATE>='" +  dtStart.ToString("yyyyMMdd") 
@@ -857,9 +855,9 @@ namespace Privotia.TrackIT.TrackITComponent {
 			// build  querystring for unantion of tmp and actual exp
 			strSelect = " SELECT SUM(TOTAL) AS TOTAL , CATNAME "
 				+ " FROM ( " 
-				+ strTemp 
+				+ strSaved 
 				+ " UNION ALL  " 
-				+ strSelected 
+				+ strUnsaved 
 				+ " ) DERIVEDTBL GROUP BY CATNAME ORDER BY CATNAME "
 				;
 

@@ -202,9 +202,9 @@ namespace Privotia.TrackIT.TrackITComponent
 			SqlCommand cmd = new SqlCommand("SELECT PRORATE FROM OVERTIME WHERE ID=" + iOvertimeID.ToString(), conPro);
 			if(conPro.State == System.Data.ConnectionState.Closed) conPro.Open();
 			object objRate = cmd.ExecuteScalar();
-            double db1 = (objRate == null ? 0.0 : (double)objRate);
+            double dProRate = (objRate == null ? 0.0 : (double)objRate);
             conPro.Close();
-            return db1;
+            return dProRate;
         }
 
 		public void SubmitTimeToWorkflow(int iEmployeeID, DateTime dStart, DateTime dStop, string sTitle, ref Guid guidNewSheetID)
@@ -311,10 +311,10 @@ namespace Privotia.TrackIT.TrackITComponent
 					GetUserOverridesForEstimate((int)dtaRead["PROJECT"],(int)dtaRead["EMPLOYEE"],(int)dtaRead["TASK"],
 						ref dProRate,	ref dEmpRate,	ref dEmpCost, conPro);
 
-					int IOTCOSTID = (int)dtaRead["OTCOSTID"];
-					int IOTRATEID = (int)dtaRead["OTRATEID"];
-					dOTCost = GetOvertimeProratingFromID(IOTCOSTID);
-					dOTRate = GetOvertimeProratingFromID(IOTRATEID);
+					int iOTCostID = (int)dtaRead["OTCOSTID"];
+					int iOTRateID = (int)dtaRead["OTRATEID"];
+					dOTCost = GetOvertimeProratingFromID(iOTCostID);
+					dOTRate = GetOvertimeProratingFromID(iOTRateID);
 					sScript += GetSQLForTransInsert((int)dtaRead["PROJECT"], (int)dtaRead["TASK"], iEmployeeID , iGroupID,
 						(DateTime)dtaRead["DATE"], (string)dtaRead["START"], (string)dtaRead["STOP"], (double)dtaRead["TOTAL"],
 						(string)dtaRead["DESC"], true, true, dEmpRate, dEmpCost, dProRate, dOTCost,
@@ -547,7 +547,7 @@ namespace Privotia.TrackIT.TrackITComponent
 		public static double CalculateAccrualTime(int iEmployeeID, int iTaskID, int iTARuleID, bool bIncludeTempTrans, double dFrom, double dTo, ref bool pbMaxExceeded, SqlConnection Conn)
 		{
 			string strSQL = "";
-			string strMaxUnit = "", strAccType = "", strOTWhere = "";
+			string strWorkUnit = "", strAccType = "", strOTWhere = "";
 			DateTime dtStart = DateTime.Now;
 			DateTime dtFrom = DateTime.FromOADate(dFrom);
 			DateTime dtTo = DateTime.FromOADate(dTo);
@@ -570,9 +570,9 @@ namespace Privotia.TrackIT.TrackITComponent
 			if (bNone) return 0;
 			double dAmount = 0, dMaxAmount = 0, dWorkAmount = 0;
             
-			GetAccrualAmounts(iTARuleID, iTaskID, iEmployeeID, ref dtStart, ref dAmount, ref dMaxAmount, ref dWorkAmount, ref strMaxUnit, ref strAccType, Conn);
+			GetAccrualAmounts(iTARuleID, iTaskID, iEmployeeID, ref dtStart, ref dAmount, ref dMaxAmount, ref dWorkAmount, ref strWorkUnit, ref strAccType, Conn);
 
-			if (strMaxUnit == "H" || strMaxUnit == "D")
+			if (strWorkUnit == "H" || strWorkUnit == "D")
 			{
 				strSQL = "SELECT TOP 1 (SELECT FLOOR(ISNULL(SUM(TOTAL),0)/" + dWorkAmount.ToString(CultureInfo.InvariantCulture);
 				strSQL += ")*" + dAmount.ToString(CultureInfo.InvariantCulture);

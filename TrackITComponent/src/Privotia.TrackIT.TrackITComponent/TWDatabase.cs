@@ -47,7 +47,7 @@ namespace Privotia.TrackIT.TrackITComponent
 
 		#region Database Helpers
 		/// <summary>
-		/// While set, ReadDataToObject and ExecuteSQL run on its connection inside it (Trans.UpdateBulkTime)
+		/// While set, ReadDataToObject and ExecuteSQL run on its connection inside it
 		/// </summary>
 		[ThreadStatic] public static SqlTransaction m_Transaction;
 
@@ -79,8 +79,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			DB.Open();
 			Cmd.CommandText = strSQL;
 			AddParameters(Cmd, parameters);
-			SqlDataReader Rd = Cmd.ExecuteReader(CommandBehavior.CloseConnection);
-			return Rd;
+			return Cmd.ExecuteReader(CommandBehavior.CloseConnection);
 		}
 
 		/// <summary>
@@ -179,7 +178,7 @@ namespace Privotia.TrackIT.TrackITComponent
 				Obj = Cmd.ExecuteScalar();
 				if (Obj == System.DBNull.Value)	Obj=null;
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
 				
 			}
@@ -266,7 +265,7 @@ namespace Privotia.TrackIT.TrackITComponent
 				string ConnectionString = GetConnectionString(DBIndex);
 				return new SqlConnection(ConnectionString);
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
 				return null;
 			}
@@ -288,7 +287,7 @@ namespace Privotia.TrackIT.TrackITComponent
 				for (int iCounter=0; iCounter < result.Count; iCounter++)	alReturn.Add(result[iCounter].InnerText);
 				return alReturn;
 			}
-			catch(Exception e)
+			catch(Exception)
 			{
 				return null;
 			}
@@ -315,7 +314,7 @@ namespace Privotia.TrackIT.TrackITComponent
 				ConnectionString = ConnectionString + " ; user id =" + xmlSetting.Attributes["userid"].Value;
 				ConnectionString = ConnectionString + " ; password =" + xmlSetting.Attributes["password"].Value;
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
 				return null;
 			}
@@ -334,7 +333,7 @@ namespace Privotia.TrackIT.TrackITComponent
 				return iNewId;
 
 			}
-			catch( Exception e)
+			catch( Exception)
 			{
 				return 0 ;
 			}

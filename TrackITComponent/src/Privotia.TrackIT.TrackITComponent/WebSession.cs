@@ -200,7 +200,7 @@ namespace Privotia.TrackIT.TrackITComponent
                 iReturn = rd.GetInt32(0);
                 sLicense = rd.GetString(1);
             }
-            catch (Exception eex)
+            catch (Exception)
             {
                 // If we have an error, that it usually caused by the login
                 // information being incorrect, so we will transform the error message into
