@@ -37,7 +37,7 @@ namespace Privotia.TrackIT.TrackITComponent
                 +" FROM TASK INNER JOIN " 
                 +" ASSIGN ON TASK.ID = ASSIGN.TASK INNER JOIN " 
                 +" PROJECT ON ASSIGN.PROJECT = PROJECT.ID " 
-                +" WHERE (ASSIGN.EMPLOYEE = "+CommonFunction.SqlInteger(UID)+" ) AND (ASSIGN.PROJECT = "+CommonFunction.SqlInteger(PID)+" ) AND (TASK.ID <> "+0+" ) ORDER BY TASK.NAME ";
+                +" WHERE (ASSIGN.EMPLOYEE = "+CommonFunction.SqlInteger(UID)+" ) AND (ASSIGN.PROJECT = "+CommonFunction.SqlInteger(PID)+" ) AND (TASK.ID <> "+CONSTANT.COMMON_UNUSED_PRO_TASK+" ) ORDER BY TASK.NAME ";
             return TWDatabase.ReadDataToReader(SQL);
         }
         public static SqlDataReader GetAllTaskAssignment(string UID, string PID)
@@ -55,7 +55,7 @@ namespace Privotia.TrackIT.TrackITComponent
 		{
 			string SQL="SELECT PROJECT.ID, PROJECT.NAME FROM PROJECT,ASSIGN " 
 			+" WHERE PROJECT.ID=ASSIGN.PROJECT " 
-			+" AND ASSIGN.EMPLOYEE="+CommonFunction.SqlInteger(UID)+" AND PROJECT.ID<>"+0+" " 
+			+" AND ASSIGN.EMPLOYEE="+CommonFunction.SqlInteger(UID)+" AND PROJECT.ID<>"+CONSTANT.COMMON_UNUSED_PRO_TASK+" " 
 			+" GROUP BY PROJECT.ID,PROJECT.NAME ORDER BY PROJECT.NAME";
 			return TWDatabase.ReadDataToReader(SQL);
 		}

@@ -31,8 +31,7 @@ namespace Privotia.TrackIT.TrackITComponent
 						 " FROM [GROUP] "+
 						 " WHERE TYPE='E' " + 
 						 " AND HIDE= 'F' ";
-			SqlDataReader DR = TWDatabase.ReadDataToReader(SQL);
-			return DR;
+			return TWDatabase.ReadDataToReader(SQL);
 		}
 
         public static SqlDataReader GetTempExpForUser(string strUID, DateTime dtStart, DateTime dtStop){
@@ -49,8 +48,7 @@ namespace Privotia.TrackIT.TrackITComponent
                 " AND TEMPACTEXP.[DATE]<='"+ dtStop.ToString("yyyyMMdd") +"' " +
                 " ORDER BY TEMPACTEXP.[DATE]";
 
-            SqlDataReader DR = TWDatabase.ReadDataToReader(SQL);
-            return DR;
+            return TWDatabase.ReadDataToReader(SQL);
         }
 
         public static SqlDataReader GetExpForUser(string strUID, DateTime dtStart, DateTime dtStop){
@@ -65,8 +63,7 @@ namespace Privotia.TrackIT.TrackITComponent
                 " AND ACTEXP.[DATE]<='"+ dtStop.ToString("yyyyMMdd") +"' " +
                 " ORDER BY ACTEXP.[DATE]";
 
-            SqlDataReader DR = TWDatabase.ReadDataToReader(SQL);
-            return DR;
+            return TWDatabase.ReadDataToReader(SQL);
         }
 
         public static DataTable GetAllExpenseForUser(string strUID, DateTime dtStart, DateTime dtStop)
@@ -102,8 +99,7 @@ namespace Privotia.TrackIT.TrackITComponent
                 {
                     object[] objValues = new object[iColumnCount];
                     objReader.GetValues(objValues);
-                    bool bEditable = true;
-                    bEditable = objReader.IsDBNull(objReader.GetOrdinal("STATUS")) || ((string)objReader["STATUS"] != "U") ? true : false;
+                    bool bEditable = objReader.IsDBNull(objReader.GetOrdinal("STATUS")) || ((string)objReader["STATUS"] != "U");
                     objValues[15] = bEditable;
                     objValues[17] = bEditable;
                     objValues[18] = objReader["STATUS"].ToString();
@@ -132,7 +128,7 @@ namespace Privotia.TrackIT.TrackITComponent
 
                 return dtExpense;
             }
-            catch(Exception e)
+            catch(Exception)
             {
                 return null;
             }
@@ -167,11 +163,11 @@ namespace Privotia.TrackIT.TrackITComponent
 					BILLABLE, out guidNewID);
 				TWDatabase.ExecuteSQL(sSQL);
 
-				return 1;
+				return CONSTANT.ERROR_NOERROR;
 			}
 			catch(Exception)
 			{
-                return -10000;
+                return CONSTANT.ERROR_GENERAL;
 			}
 		}
 		
@@ -197,11 +193,11 @@ namespace Privotia.TrackIT.TrackITComponent
                         BILLABLE);
                 TWDatabase.ExecuteSQL(sSQL);
 
-				return 1;
+				return CONSTANT.ERROR_NOERROR;
 			}
 			catch(Exception)
 			{
-                return -10000;
+                return CONSTANT.ERROR_GENERAL;
 			}
 		}
 

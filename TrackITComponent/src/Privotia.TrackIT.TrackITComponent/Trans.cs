@@ -59,7 +59,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			return dataReader;
 		}
 
-		public static SqlDataReader GetAllTransForUser1(string strUID, DateTime dtStart, DateTime dtStop)
+		public static SqlDataReader GetAllTransReaderForUser(string strUID, DateTime dtStart, DateTime dtStop)
 		{
 			string strSQL1, strSQL2, strSQL3;
 			strSQL1 = "SELECT CAST(TEMPTRANS.[ID] AS sql_variant) AS [ID], PROJECT.NAME AS ProjectName, TASK.NAME AS TaskName,  CONVERT(nvarchar,TEMPTRANS.[DATE],101) AS [DATE], TEMPTRANS.START, TEMPTRANS.STOP, TEMPTRANS.TOTAL, TEMPTRANS.[DESC], OVERTIME_1.NAME AS cost, OVERTIME.NAME AS wage, SHEET   , SHEET.STATUS as STATUS FROM TEMPTRANS LEFT OUTER JOIN PROJECT ON TEMPTRANS.PROJECT = PROJECT.ID LEFT OUTER JOIN TASK ON TEMPTRANS.TASK = TASK.ID LEFT OUTER JOIN ASSIGNOT ON TEMPTRANS.PROJECT = ASSIGNOT.PROJECT AND TEMPTRANS.TASK = ASSIGNOT.TASK AND TEMPTRANS.EMPLOYEE = ASSIGNOT.EMPLOYEE AND TEMPTRANS.OTCOSTID = ASSIGNOT.OVERTIME LEFT OUTER JOIN OVERTIME ON ASSIGNOT.OVERTIME = OVERTIME.ID LEFT OUTER JOIN ASSIGNOT ASSIGNOT_1 ON TEMPTRANS.PROJECT = ASSIGNOT_1.PROJECT AND TEMPTRANS.TASK = ASSIGNOT_1.TASK AND TEMPTRANS.EMPLOYEE = ASSIGNOT_1.EMPLOYEE AND TEMPTRANS.OTRATEID = ASSIGNOT_1.OVERTIME LEFT OUTER JOIN OVERTIME OVERTIME_1 ON ASSIGNOT_1.OVERTIME = OVERTIME_1.ID  LEFT OUTER JOIN SHEET ON TEMPTRANS.SHEET = SHEET.ID WHERE TEMPTRANS.EMPLOYEE = " + strUID + " AND TEMPTRANS.[DATE]>='" + dtStart.ToString("yyyyMMdd") + "' AND TEMPTRANS.[DATE]<='" + dtStop.ToString("yyyyMMdd") + "' ";
@@ -200,7 +200,7 @@ namespace Privotia.TrackIT.TrackITComponent
 
 				if (start_value + total_value >= 1439.1)
 				{
-					return -4;
+					return CONSTANT.ERROR_TIMESHEET_TOOMUCHTIME;
 				}
 
 				dtStart = DateTime.ParseExact(strMaxStop,"HHmm",Thread.CurrentThread.CurrentCulture);
@@ -232,7 +232,7 @@ namespace Privotia.TrackIT.TrackITComponent
 				//if the start and stop is not same day, data error
 				if(dtStop.DayOfYear != dtStart.DayOfYear)
 				{
-					return -4;		//Error				
+					return CONSTANT.ERROR_TIMESHEET_TOOMUCHTIME;		//Error				
 				}
 				else
 				{
@@ -310,7 +310,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			catch (Exception)
 			{
 				cmd.Transaction.Rollback();	
-				iResult = -10000;
+				iResult = CONSTANT.ERROR_GENERAL;
 			}
 			finally
 			{
@@ -395,7 +395,7 @@ namespace Privotia.TrackIT.TrackITComponent
 				//
 				// Data Check zone
 				//
-				if(!IsTimeEntryOverlap(UID,dtDate.ToString("yyyyMMdd"),strStart,strStop, id))
+				if(!IsTimeSlotFree(UID,dtDate.ToString("yyyyMMdd"),strStart,strStop, id))
 				{
 					return "";//time overlap
 				}
@@ -458,7 +458,7 @@ namespace Privotia.TrackIT.TrackITComponent
 		/// <param name="strDayStart"></param>
 		/// <param name="bCTC"></param>
 		/// <returns></returns>
-		public static string AddTempTimeSheet1(Guid id,
+		public static string GetSQLForTempTimeSheetAdd(Guid id,
 			Guid sheet,
 			string PID,
 			string TID,
@@ -629,7 +629,7 @@ namespace Privotia.TrackIT.TrackITComponent
 				//
 				if(strStop == "" && Duration == "")
 				{
-					return -10000;
+					return CONSTANT.ERROR_GENERAL;
 				}
 				DateTime dStop;
 				if(strStop == "")
@@ -664,7 +664,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			}
 			catch(Exception)
 			{
-				return -10000;
+				return CONSTANT.ERROR_GENERAL;
 			}
 		}
 
@@ -784,8 +784,8 @@ namespace Privotia.TrackIT.TrackITComponent
 			string strEndL = "";
 			while(ts.Read())
 			{
-				strStart = ts.IsDBNull(1)?"":(string)ts.GetString(1);
-				strEnd = ts.IsDBNull(2)?"":(string)ts.GetString(2);		
+				strStart = ts.IsDBNull(1)?"":ts.GetString(1);
+				strEnd = ts.IsDBNull(2)?"":ts.GetString(2);		
 
 				if(strStartL=="")
 				{
@@ -1155,7 +1155,7 @@ namespace Privotia.TrackIT.TrackITComponent
 		/// <returns></returns>
 		public static int UpdateBulkTime(string UID,DataTable table, DateTime dtStart, string strDayStart)
 		{
-			int result = -10000;
+			int result = CONSTANT.ERROR_GENERAL;
 			string strSQL = "";
 			DateTime dtStop = dtStart.AddDays(6);
 
@@ -1176,8 +1176,8 @@ namespace Privotia.TrackIT.TrackITComponent
 			
 			try
 			{
-				result = -1;	
-				SqlDataReader otSQLDDR = TWDatabase.ReadDataToReader(strSQL);
+				result = CONSTANT.ERROR_BULKTIME_DELETE_DATE_NOSEND;	
+				SqlDataReader drSubmittedDates = TWDatabase.ReadDataToReader(strSQL);
 				//
 				// Delete existing temp trans that are for a for a UID between DtStart - DtStop
 				//
@@ -1185,18 +1185,18 @@ namespace Privotia.TrackIT.TrackITComponent
 									" AND [DATE]>='" + dtStart.ToString("yyyyMMdd") + "'" +
 									"  AND [DATE]<='" + dtStop.ToString("yyyyMMdd") +"' ";
 									
-				while(otSQLDDR.Read())
+				while(drSubmittedDates.Read())
 				{
-					strOldSQL += " AND [DATE] <> '" + otSQLDDR.GetDateTime(0).ToString("yyyyMMdd") +"' ";
+					strOldSQL += " AND [DATE] <> '" + drSubmittedDates.GetDateTime(0).ToString("yyyyMMdd") +"' ";
 				}
-				otSQLDDR.Close();
+				drSubmittedDates.Close();
 				TWDatabase.ExecuteSQL(strOldSQL);
 
 				//
 				// Delete temp trans that come from the deleted rows of the table
 				//
 				strSQL = "";
-				result = -2;
+				result = CONSTANT.ERROR_BULKTIME_DELETE_FLAGGED;
 				foreach(DataRow dr in table.Rows)
 				{
 					if((bool)dr["delete"]) 
@@ -1215,7 +1215,7 @@ namespace Privotia.TrackIT.TrackITComponent
 				//
 				// SQL rows of the datatable into the database
 				//
-				result = -3;
+				result = CONSTANT.ERROR_BULKTIME_UPDATE;
 				strSQL ="";
 				foreach(DataRow dr in table.Rows)
 				{
@@ -1310,7 +1310,7 @@ namespace Privotia.TrackIT.TrackITComponent
 		/// <param name="strStart"></param>
 		/// <param name="strStop"></param>
 		/// <param name="id"></param>
-		public static bool IsTimeEntryOverlap(string UID , string strDate, string strStart, string strStop, object id)
+		public static bool IsTimeSlotFree(string UID , string strDate, string strStart, string strStop, object id)
 		{	
 			string strSQL = "";
 			//build SQL for overlap cjecking in temptrans
@@ -1333,7 +1333,7 @@ namespace Privotia.TrackIT.TrackITComponent
 		/// <param name="strStart"></param>
 		/// <param name="strStop"></param>
 		/// <param name="id">string or Guid type input.</param>
-		public static bool IsTimeEntryOverlap1(string UID , string strDate, string strStart, string strStop, object id)
+		public static bool IsTimeSlotFreeInTempAndTrans(string UID , string strDate, string strStart, string strStop, object id)
 		{	
 			SqlConnection conn = TWDatabase.OpenDatabase();
 			string strSQL =  " SELECT START,STOP FROM TEMPTRANS WHERE  EMPLOYEE=" + UID + " AND [DATE]='" + strDate + "' " ;
@@ -1441,7 +1441,7 @@ namespace Privotia.TrackIT.TrackITComponent
 		}
 		#endregion(Public Routines)
 
-		#region SOQ creator 
+		#region SQL creator 
 		/// <summary>
 		/// Creates the insert statement to add entry to tempTransaction rable.
 		/// </summary>
@@ -1465,7 +1465,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			//
 			// Timeoverlap Check
 			//
-			if(!Trans.IsTimeEntryOverlap(iEmployeeID.ToString(),dDate.ToString("yyyyMMdd"),dStart.ToString("HHmm"),dStop.ToString("HHmm"), null))
+			if(!Trans.IsTimeSlotFree(iEmployeeID.ToString(),dDate.ToString("yyyyMMdd"),dStart.ToString("HHmm"),dStop.ToString("HHmm"), null))
 			{
 				return ""; //Return indicating a time overlap
 			}
@@ -1490,7 +1490,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			strSQL+="','" + dStop.ToString("HHmm");		//stopTime
 
 			TimeSpan ts = dStop - dStart;
-			strSQL+="'," + ((double)(ts.TotalMinutes/60.0)).ToString("F2");	//dTotal,2 digit
+			strSQL+="'," + (ts.TotalMinutes/60.0).ToString("F2");	//dTotal,2 digit
 			strSQL+="," + ((bCTC)?iCliOTProRate.ToString():"1");
 			strSQL+="," + iComOTProRate.ToString();
 		
@@ -1522,10 +1522,9 @@ namespace Privotia.TrackIT.TrackITComponent
 			//for every of the items insert building insert statement
 			string strSQL ="";
 			string strGUID=strID;//id
-			string strTransed = custom;
 			string[] items;
 			char[] delimiters = {'\n'};		//Create a character array of the separators
-			items = strTransed.Split(delimiters);	//Split the string taking in account the separators stored in the array			
+			items = custom.Split(delimiters);	//Split the string taking in account the separators stored in the array			
 			
 			if(strID == "" || strID == null)
 			{
@@ -1568,7 +1567,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			catch(Exception)
 			{
 				tr.Rollback();
-				return -10000;
+				return CONSTANT.ERROR_GENERAL;
 			}
 			finally
 			{
