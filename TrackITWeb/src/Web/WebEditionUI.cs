@@ -122,7 +122,7 @@ namespace Privotia.TrackIT.Web
 			cboClient.DataValueField="ID";
 			cboClient.DataSource=dr;
 			cboClient.DataBind();
-			cboClient.Items.Insert(0,new ListItem("Billable", (0).ToString()));
+			cboClient.Items.Insert(0,new ListItem("Billable", CONSTANT.OVETIME_CLIENT_BILLABLE.ToString()));
 			dr.Close();
 		}
 		#endregion
@@ -139,11 +139,11 @@ namespace Privotia.TrackIT.Web
 			
 			int iSelectedIndex=datagrid.SelectedIndex;
 			Color color;
-			bool blnIsDarkBackground;
-			blnIsDarkBackground=(ListItemType.AlternatingItem==datagrid.Items[0].ItemType)?true:false;
+			bool blnUseAlterColor;
+			blnUseAlterColor=(ListItemType.AlternatingItem==datagrid.Items[0].ItemType)?true:false;
 			for(int i=0;i<datagrid.Items.Count;i++)
 			{
-				color=blnIsDarkBackground?Color.FromArgb(0xFFFFFF):Color.FromArgb(0xE7E7EF);
+				color=blnUseAlterColor?Color.FromArgb(CONSTANT.COLOR_DATAGRID_ALTERITEM):Color.FromArgb(CONSTANT.COLOR_DATAGRID_ITEM);
 				datagrid.Items[i].BackColor=color;
 				for(int j=i+1;j<datagrid.Items.Count;j++)
 					if(datagrid.Items[i].Cells[iItemIndex].Controls.Count==0)
@@ -154,7 +154,7 @@ namespace Privotia.TrackIT.Web
 						else
 						{
 							i=j-1;
-							blnIsDarkBackground=!blnIsDarkBackground;
+							blnUseAlterColor=!blnUseAlterColor;
 							break;
 						}
 					else
@@ -165,14 +165,14 @@ namespace Privotia.TrackIT.Web
 						else
 						{
 							i=j-1;
-							blnIsDarkBackground=!blnIsDarkBackground;
+							blnUseAlterColor=!blnUseAlterColor;
 							break;
 						}
 			}
 			datagrid.SelectedIndex=iSelectedIndex;
 
 			if(datagrid.SelectedItem!=null)
-				datagrid.SelectedItem.BackColor=Color.FromArgb(0xD6D6EA);
+				datagrid.SelectedItem.BackColor=Color.FromArgb(CONSTANT.COLOR_DATAGRID_SELECTEDITEM);
 		}
 		#endregion	
 	}

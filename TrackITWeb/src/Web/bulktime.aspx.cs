@@ -109,12 +109,12 @@ namespace Privotia.TrackIT.Web
 			bool bIfInput = false;
 
 			for(int i = 0; i < 7; i++)
-				if((bool)m_bEditable[i])
+				if(m_bEditable[i])
 				{
 					double dValue = 0;
 					try
 					{
-						dValue = (double)Convert.ToDouble(((TextBox)tbFooter.Rows[0].Cells[2+i].Controls[0]).Text);
+						dValue = Convert.ToDouble(((TextBox)tbFooter.Rows[0].Cells[2+i].Controls[0]).Text);
                         if (dValue != 0)
                         {
                             m_dInput[i] = dValue;
@@ -152,7 +152,6 @@ namespace Privotia.TrackIT.Web
 			row = new System.Web.UI.WebControls.TableRow();
 			row.BackColor = Color.FromArgb(0x435E99);
 			row.ForeColor = Color.White;
-			cell = new System.Web.UI.WebControls.TableCell();
 			cell = new System.Web.UI.WebControls.TableCell();
 			cell.Width = new Unit("18%");
 			cell.Text = "";
@@ -357,12 +356,10 @@ namespace Privotia.TrackIT.Web
 
 			for(int i = 0; i < m_tbBulkTime.Rows.Count; i++)
 			{
-				DataRow MyRows = m_tbBulkTime.Rows[i];
-
 				MyRow = new System.Web.UI.WebControls.TableRow();
 				cell = new System.Web.UI.WebControls.TableCell();
 
-				object[] objAy = MyRows.ItemArray;
+				object[] objAy = m_tbBulkTime.Rows[i].ItemArray;
 
 				cell.Text = objAy[0]==null?"?":objAy[0].ToString();
 				MyRow.Cells.Add(cell);
@@ -371,7 +368,7 @@ namespace Privotia.TrackIT.Web
 				MyRow.Cells.Add(cell);
 				for(int j=0;j<7;j++)
 				{
-					if((bool)this.m_bEditable[j])
+					if(this.m_bEditable[j])
 					{
 						TextBox input = new TextBox();
 						input.Attributes.Add("size", "5");
@@ -443,7 +440,7 @@ namespace Privotia.TrackIT.Web
 
 			for( int i = 0;i < 7;i++)
 			{
-				if((bool)this.m_bEditable[i])
+				if(this.m_bEditable[i])
 				{
 					TextBox MyTextBox = new TextBox();
 					MyTextBox.ID = "txtDayInput_" + i.ToString() + "_" + i.ToString();
@@ -529,8 +526,8 @@ namespace Privotia.TrackIT.Web
 
 		private void DisplayDetail1(string strPID, string strTID, string strDate)
 		{
-			int i = 0;
-			int j = 0;
+			int iOTRATE = 0;
+			int iOTCOST = 0;
 			string strCust = "";
 			string strDesc = "";
 			Guid myGuid = Guid.Empty;
@@ -541,8 +538,8 @@ namespace Privotia.TrackIT.Web
 
 			while(dr.Read())
 			{
-				i = (int)dr["OTRATEID"]; 
-				j = (int)dr["OTCOSTID"];
+				iOTRATE = (int)dr["OTRATEID"]; 
+				iOTCOST = (int)dr["OTCOSTID"];
 				strDesc = (string)dr["DESC"];
 				myGuid = (Guid)dr["ID"];
 			}
@@ -565,7 +562,7 @@ namespace Privotia.TrackIT.Web
 				WebEditionUI.FillASSIGNOTCbo(cboOTRATE, cboOTCOST, init.m_strUID, strPID, strTID);
 				foreach(ListItem item in cboOTRATE.Items ) 
 				{
-					if(item.Value == i.ToString()) 
+					if(item.Value == iOTRATE.ToString()) 
 					{
 						item.Selected = true;
 						break;
@@ -577,7 +574,7 @@ namespace Privotia.TrackIT.Web
 			{
 				foreach(ListItem item in cboOTCOST.Items ) 
 				{
-					if(item.Value == j.ToString()) 
+					if(item.Value == iOTCOST.ToString()) 
 					{
 						item.Selected = true;
 						break;
@@ -812,15 +809,15 @@ namespace Privotia.TrackIT.Web
 				if(!ValidateAll())
 					throw new Exception(" Input Data Error, please check!");
 
-				DataTable dtTemp = PrepareUpdate((DateTime.Parse(this.txtDate.Text)));
+				DataTable dtTemp = PrepareUpdate(DateTime.Parse(this.txtDate.Text));
 				int iUpdate = Trans.UpdateBulkTime(init.m_strUID, dtTemp,DateTime.Parse(this.txtDate.Text), init.m_strucEmpPrefs.DAYSTART);
 				switch(iUpdate)
 				{
-					case -1 :
+					case CONSTANT.ERROR_BULKTIME_DELETE_DATE_NOSEND :
 						throw new Exception("Error occurred when delete not sent time enties.");
-					case -2 :
+					case CONSTANT.ERROR_BULKTIME_DELETE_FLAGGED :
 						throw new Exception("Error occurred when delete flagged time enties.");
-					case -3 :
+					case CONSTANT.ERROR_BULKTIME_UPDATE :
 						throw new Exception("Error occurred when update time enties.");
 					
 					default:

@@ -20,8 +20,7 @@ namespace Privotia.TrackIT.Web
 				Label1.Text += "\n" + ex.Message;
 			}
 
-			if ( Request.QueryString.Count > 0 && Request.QueryString[0] != null &&
-				Request.QueryString[0].ToString() != null)
+			if ( Request.QueryString.Count > 0 && Request.QueryString[0] != null)
 			{
 				Label1.Text += "\n" + Request.QueryString[0];	
 			}

@@ -134,7 +134,7 @@ namespace Privotia.TrackIT.Web
 
 		private void FillComplField()
 		{
-			double hours, acthours;
+			double hours, etc;
 			foreach(DataGridItem dgi in DataGrid1.Items)
 			{
 				if ( dgi.ItemType == ListItemType.Header )
@@ -148,17 +148,17 @@ namespace Privotia.TrackIT.Web
 					dgi.Cells[TableOrder.acthours].Text = "0.00";
 				}
 				hours = Convert.ToDouble( dgi.Cells[TableOrder.HOURS].Text );
-				acthours = Convert.ToDouble( dgi.Cells[TableOrder.ETC].Text );
+				etc = Convert.ToDouble( dgi.Cells[TableOrder.ETC].Text );
 
 				TextBox tb = new TextBox();
 				
 				tb.ID = "percentage" ;
 				tb.Attributes.Add("size", "6");	
 				dgi.Cells[TableOrder.completed].Controls.AddAt(0, tb);
-				if ( hours!=0 && acthours!=0 )
+				if ( hours!=0 && etc!=0 )
 				{
 					((TextBox)dgi.Cells[TableOrder.completed].Controls[0]).Text =
-						(acthours / hours * 100).ToString("F2");
+						(etc / hours * 100).ToString("F2");
 				}
 				else
 					((TextBox)dgi.Cells[TableOrder.completed].Controls[0]).Text = 

@@ -177,7 +177,7 @@ namespace Privotia.TrackIT.Web
 					ckbReqRei.Checked, ckbBillable.Checked);
 			}
 
-			if(iRes != 1)
+			if(iRes != CONSTANT.ERROR_NOERROR)
 			{
 				ErrorMsg.Value = " Saving Expense Error!";
 				return;

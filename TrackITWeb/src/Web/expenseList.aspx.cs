@@ -65,7 +65,7 @@ namespace Privotia.TrackIT.Web
 			{
 				if ( Request.Form["__EVENTTARGET"].ToLower() == "delete" )
 				{
-					if ( DeleteRows() != 1)
+					if ( DeleteRows() != CONSTANT.ERROR_NOERROR)
 					{
 						ErrorMsg.Value = "Deleting Expense Entry error!";
 						return;
@@ -179,14 +179,14 @@ namespace Privotia.TrackIT.Web
 				}
 
 				if (iSelCnt == 0)
-					return 1;
+					return CONSTANT.ERROR_NOERROR;
 
 				TWDatabase.ExecuteSQL( strSQL);
-				return 1;
+				return CONSTANT.ERROR_NOERROR;
 			}
 			catch (Exception)
 			{
-				return -10000;
+				return CONSTANT.ERROR_GENERAL;
 			}
 		}
 		#endregion

@@ -8,7 +8,6 @@ namespace Privotia.TrackIT.Web
 	using System.Web.UI.WebControls;
 	using System.Web.UI.HtmlControls;
 	using Privotia.TrackIT.TrackITComponent;
-	using TS = System.TimeSpan;
 
 	/// <summary>
 	/// Summary description for send.
@@ -62,7 +61,7 @@ namespace Privotia.TrackIT.Web
 				{
 					hidden_if_exceed.Value = "";
 					Submit sub = new Submit( );
-					Guid sGuid = new Guid(System.Guid.NewGuid().ToString());
+					Guid sGuid = Guid.NewGuid();
 					sub.SubmitTimeToWorkflow( Convert.ToInt32(init.m_strUID), DateTime.Parse(txtTFrom.Text), DateTime.Parse(txtTTo.Text), txtTimesheetTitle.Text, ref sGuid );
 					FreshFrames();
 				}
@@ -132,36 +131,36 @@ namespace Privotia.TrackIT.Web
 				if(ckbT.Checked)
 				{
 					if(DateTime.Parse(txtTFrom.Text) >= DateTime.Parse(txtTTo.Text))
-						return -3;
+						return CONSTANT.ERROR_SUBMIT_DATE_TIME;
 					if(DateTime.Parse(txtTFrom.Text) >= System.DateTime.Today)
-						return -3;
+						return CONSTANT.ERROR_SUBMIT_DATE_TIME;
 				}
 				if(ckbE.Checked)
 				{
 					if(DateTime.Parse(txtEFrom.Text) >= DateTime.Parse(txtETo.Text))
-						return -2;
+						return CONSTANT.ERROR_SUBMIT_DATE_EXPENSE;
 					if(DateTime.Parse(txtEFrom.Text) >= System.DateTime.Today)
-						return -2;
+						return CONSTANT.ERROR_SUBMIT_DATE_EXPENSE;
 				}
 			}
 			catch(Exception)
 			{
-				return -1;
+				return CONSTANT.ERROR_SUBMIT_DATEFORMAT;
 			}
-			return 1;
+			return CONSTANT.ERROR_NOERROR;
 		}
 
 		private void cmdGo_Click(object sender, System.EventArgs e)
 		{
 			int res = ValidateAll();
-			if(res == 1)
+			if(res == CONSTANT.ERROR_NOERROR)
 				return;
 			switch(res)
 			{
-				case -3:
+				case CONSTANT.ERROR_SUBMIT_DATE_TIME:
 					ErrorMsg.Value = " The Start Date must later than Stop date in Timesheet! ";
 					break;
-				case -2:
+				case CONSTANT.ERROR_SUBMIT_DATE_EXPENSE:
 					ErrorMsg.Value = " The Start Date must later than Stop date in Expense! ";
 					break;
 				default:
@@ -174,7 +173,7 @@ namespace Privotia.TrackIT.Web
 			Submit sub = new Submit( );
 			try
 			{
-				Guid sGuid = new Guid(System.Guid.NewGuid().ToString());
+				Guid sGuid = Guid.NewGuid();
 
 				sub.SubmitExpenseToWorkflow( Convert.ToInt32(init.m_strUID), DateTime.Parse(txtEFrom.Text),
 					DateTime.Parse(txtETo.Text), txtExpenseTitle.Text, ref sGuid );
@@ -209,7 +208,7 @@ namespace Privotia.TrackIT.Web
 		{
 			try
 			{
-				if(ValidateAll() != 1)
+				if(ValidateAll() != CONSTANT.ERROR_NOERROR)
 				{
 					cmdGo_Click(sender, e);	// says what is wrong with the dates
 					return;
@@ -258,7 +257,7 @@ namespace Privotia.TrackIT.Web
 		private void SubmitTimesheet()
 		{
 			Submit sub = new Submit( );
-			Guid sGuid = new Guid(System.Guid.NewGuid().ToString());
+			Guid sGuid = Guid.NewGuid();
 			string errorMsg = "";
 
 			//Check if exceed the padded hour

@@ -140,7 +140,7 @@ namespace Privotia.TrackIT.Web
 					txtDate.Text = System.DateTime.Today.ToShortDateString();
 					txtDuration.Text = "0:00";
 
-					HttpCookie cookie = Request.Cookies["LastStopTime"];
+					HttpCookie cookie = Request.Cookies[CONSTANT.TIMEVIEW_LASTTIMESTOP];
 
 					if ((cookie != null) && (cookie.Value != ""))
 					{
@@ -163,7 +163,7 @@ namespace Privotia.TrackIT.Web
 			if(hidden_custom_field.Value == "")
 			{
 				//its a value like abc\ndef \n
-				hidden_custom_field.Value = Preference.GetCustomFields(m_strTimeID,"M");
+				hidden_custom_field.Value = Preference.GetCustomFields(m_strTimeID,CONSTANT.CUSTOMFIELD_LINKTYPE_TIME);
 			}
 			ListData();
 		}
@@ -348,8 +348,7 @@ namespace Privotia.TrackIT.Web
 				return;
 			}
 
-			string strFinalTotal = txtDuration.Text;
-			strFinalTotal = CommonFunction.DecToTime(strFinalTotal, false);
+			string strFinalTotal = CommonFunction.DecToTime(txtDuration.Text, false);
 
 			string strFinalStart = txtStart.Text == "" ? "" : CommonFunction.InsertColon(txtStart.Text, false);
 			string strFinalStop = txtStop.Text == "" ? "" : CommonFunction.InsertColon(txtStop.Text, false);
@@ -374,11 +373,11 @@ namespace Privotia.TrackIT.Web
 						   txtDescription.Text,
 						   init.m_strucEmpPrefs.DAYSTART, ckbCTC.Checked);
 
-					if(iRes == -1)
+					if(iRes == CONSTANT.ERROR_TIMEENTRY_OVERLAPPED)
 					{
 						ErrorMsg.Value = " Timesheet Overlap!";
 					}
-					else if(iRes != 1)
+					else if(iRes != CONSTANT.ERROR_NOERROR)
 					{
 						ErrorMsg.Value = " Adding Timesheet Error! Make sure your time is not overlap.";
 						return;
@@ -387,7 +386,7 @@ namespace Privotia.TrackIT.Web
 				else
 				{
 					// Update Time
-					int iunRes = Trans.UpdateTimeSheet(new Guid(m_strTimeID),
+					int iRes = Trans.UpdateTimeSheet(new Guid(m_strTimeID),
 						null, 
 						cboProject.SelectedItem == null ? "-1" :cboProject.SelectedItem.Value, 
 						cboTask.SelectedItem == null ? "-1" : cboTask.SelectedItem.Value, 
@@ -401,16 +400,16 @@ namespace Privotia.TrackIT.Web
 						txtDescription.Text,
 						init.m_strucEmpPrefs.DAYSTART ,ckbCTC.Checked);
 
-					if(iunRes != 1)
+					if(iRes != CONSTANT.ERROR_NOERROR)
 					{
 						ErrorMsg.Value = " Updating Timesheet Error! Make sure your time is not overlap.";
 						return;
 					}
 
-					Response.Cookies.Remove("Tracking");
+					Response.Cookies.Remove(CONSTANT.COOKIE_NAME_IS_TRACKING);
 				}
 
-				if((ErrorMsg.Value == "") && Trans.AddCustomInBulk(m_strTimeID,"M",hidden_custom_field.Value) != 1)
+				if((ErrorMsg.Value == "") && Trans.AddCustomInBulk(m_strTimeID,CONSTANT.CUSTOMFIELD_LINKTYPE_TIME,hidden_custom_field.Value) != CONSTANT.ERROR_NOERROR)
 				{
 					ErrorMsg.Value = " Can not save custom fields, error occurred.";
 
@@ -429,15 +428,15 @@ namespace Privotia.TrackIT.Web
 					Response.Write(" <script>parent.timerFrame.location= 'timer.aspx';parent.timerList.location='timerlist.aspx' ; </script>");
 				}
 
-				HttpCookie oldcookie1 = Request.Cookies["LastStopTime"];
+				HttpCookie oldcookie1 = Request.Cookies[CONSTANT.TIMEVIEW_LASTTIMESTOP];
 
 				if(oldcookie1 == null)
 				{
-					Response.Cookies.Add(new HttpCookie("LastStopTime", Request.Form["txtStop"]));
+					Response.Cookies.Add(new HttpCookie(CONSTANT.TIMEVIEW_LASTTIMESTOP, Request.Form["txtStop"]));
 				}
 				else
 				{
-					Response.Cookies["LastStopTime"].Value = Request.Form["txtStop"];
+					Response.Cookies[CONSTANT.TIMEVIEW_LASTTIMESTOP].Value = Request.Form["txtStop"];
 				}
 			}
 			catch(Exception exc)
@@ -461,9 +460,7 @@ namespace Privotia.TrackIT.Web
 		
 		public void ListData()
 		{
-		    string contentrows = hidden_custom_field.Value;
-
-			string[] rows = contentrows.Split(Convert.ToChar("\n"));        
+			string[] rows = hidden_custom_field.Value.Split(Convert.ToChar("\n"));        
              
 			if (hidden_custom_field.Value != "")
 			{

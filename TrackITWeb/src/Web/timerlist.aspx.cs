@@ -90,7 +90,7 @@ namespace Privotia.TrackIT.Web
 			//Delete row callback
 			else if(Request.Form["__EVENTTARGET"].ToLower() == "delete")
 			{
-				if(DeleteRows() != 1)
+				if(DeleteRows() != CONSTANT.ERROR_NOERROR)
 				{
 					ErrorMsg.Value = "Deleting Time Entry error!";
 					return;
@@ -109,7 +109,7 @@ namespace Privotia.TrackIT.Web
 				+ ":</A>";
 				
 
-			DataGrid1.Columns[7].HeaderText = init.m_strucPrefs.ITECLI.ToLower() + " overtime rate";		 
+			DataGrid1.Columns[TableOrder.cost].HeaderText = init.m_strucPrefs.ITECLI.ToLower() + " overtime rate";		 
 			
 		}
 	    
@@ -127,7 +127,7 @@ namespace Privotia.TrackIT.Web
             foreach (DataGridItem row in  DataGrid1.Items) 
 			{
 				
-				LinkButton edit = (LinkButton)row.Cells[1].Controls[0];
+				LinkButton edit = (LinkButton)row.Cells[TableOrder.date].Controls[0];
 				System.Web.UI.WebControls.Image img = new System.Web.UI.WebControls.Image();
 
 				if(row.Cells[TableOrder.edit].Text.ToLower() == "true")
@@ -143,11 +143,11 @@ namespace Privotia.TrackIT.Web
 
 				switch(row.Cells[TableOrder.status].Text)
 				{
-					case "U":
+					case CONSTANT.SHEET_STATUS_UNDERREVIEW:
 						img.ImageUrl = "images\\sent.gif";
 						break;
 
-					case "R":
+					case CONSTANT.SHEET_STATUS_REJECTED:
 						img.ImageUrl = "images\\unapproved.gif";
 						break;
 
@@ -167,11 +167,11 @@ namespace Privotia.TrackIT.Web
 				{
 					if(row.Cells[TableOrder.deletable].Text.ToLower() == "true")
 					{
-						CheckBox cbo = new CheckBox();
+						CheckBox ckbDelete = new CheckBox();
 
-						cbo.ID = "ckbDelete";
+						ckbDelete.ID = "ckbDelete";
                         						
-						row.Cells[TableOrder.delete].Controls.Add(cbo);
+						row.Cells[TableOrder.delete].Controls.Add(ckbDelete);
 					}
 				}
 				
@@ -229,16 +229,16 @@ namespace Privotia.TrackIT.Web
 				}
 
 				if(iCount == 0)
-					return 1;
+					return CONSTANT.ERROR_NOERROR;
 
 				TWDatabase.ExecuteSQL(strSQL);
 			}
 			catch(Exception )
 			{
-				return -10000;
+				return CONSTANT.ERROR_GENERAL;
 			}
 
-			return 1;
+			return CONSTANT.ERROR_NOERROR;
 		}
 	}
 }

@@ -63,8 +63,8 @@ namespace Privotia.TrackIT.Web
 				return;
 			}
 			
-			DateTime dtNodate = new DateTime( 1900, 01, 01, 0, 0, 0, 0);
-			DateTime dtCurdate = dtNodate;
+			DateTime dtCurdate = new DateTime( 1900, 01, 01, 0, 0, 0, 0);
+			DateTime dtNodate = dtCurdate;
 			TableRow trTmp;
 			double   dDateAmount = 0;
 			double   dGrandTotal = 0;
@@ -75,10 +75,10 @@ namespace Privotia.TrackIT.Web
 			foreach(DataRow drTmp in dt.Rows)
 			{
 				//OnChange the Date
-				if((DateTime)drTmp["date"] != dtNodate)
+				if((DateTime)drTmp["date"] != dtCurdate)
 				{
 					//All the date except the first date
-					if(dtNodate != dtCurdate)
+					if(dtCurdate != dtNodate)
 					{	
 						if(TableReport.Rows.Count >=1)
 							TableReport.Rows[TableReport.Rows.Count-1].Cells[3].Font.Underline = true;
@@ -87,7 +87,7 @@ namespace Privotia.TrackIT.Web
 						TableReport.Rows.Add(trTmp);
 					}
 					//Reinitialize Date
-					dtNodate = (DateTime)drTmp["date"];
+					dtCurdate = (DateTime)drTmp["date"];
 					dDateAmount	 = 0;
 					trTmp = NewRow(BackgroudColor.white,((DateTime)drTmp["date"]).ToShortDateString(),"","","","");
 					TableReport.Rows.Add(trTmp);
