@@ -172,12 +172,37 @@ namespace Privotia.TrackIT.Tests
 		}
 
 		[Fact]
+		public void AProjectWhoseExpensesComeToNothingKeepsItsTotal()
+		{
+			// a refund of the pending lunch: Mobile App's expenses come to 0.00, and Website Redesign follows
+			SiteClient.Execute("INSERT INTO TEMPACTEXP VALUES ('7a7a7a7a-0000-0000-0000-000000000078', NULL, 2, 1, 2, '20261209', '', 'R-4', -30.25, 1, 0, 0, 0, 'report test refund', 'T', 'T')");
+			try
+			{
+				WithPendingRows(() => Assert.Equal(new[] {
+					"RowColor: Mobile App|Meals|$0.00",
+					"RowColor: Total :||$0.00",
+					"RowWhite: Website Redesign|Travel|$120.50",
+					"RowWhite: Total :||$120.50",
+					"RowWhite: Grand Total||$120.50" }, December2026("rep_expense_pro.aspx")));
+			}
+			finally
+			{
+				SiteClient.Execute("DELETE FROM TEMPACTEXP WHERE ID = '7a7a7a7a-0000-0000-0000-000000000078'");
+			}
+		}
+
+		[Fact]
 		public void ExpensesByCategory()
 		{
-			WithPendingRows(() => Assert.Equal(new[] {
-				"RowWhite: Meals|$30.25",
-				"RowColor: Travel|$120.50",
-				"RowWhite: Grand Total :|$150.75" }, December2026("rep_expense_cate.aspx")));
+			WithPendingRows(() =>
+			{
+				string strHtml;
+				Assert.Equal(new[] {
+					"RowWhite: Meals|$30.25",
+					"RowColor: Travel|$120.50",
+					"RowWhite: Grand Total :|$150.75" }, Report("rep_expense_cate.aspx", "12/1/2026", "12/31/2026", out strHtml));
+				Assert.Contains("TOTAL Expenses BY CATEGORY", strHtml);
+			});
 		}
 
 		[Fact]

@@ -37,7 +37,7 @@ namespace Privotia.TrackIT.Web
 			
 		private void HandleHeader()
 		{
-			Header.Text = "TOTAL" + init.m_strucPrefs.ITEEXPS + " BY CATEGORY   FOR " + Preference.GetEmpNameById(init.m_strUID);
+			Header.Text = "TOTAL " + init.m_strucPrefs.ITEEXPS + " BY CATEGORY   FOR " + Preference.GetEmpNameById(init.m_strUID);
 			Title_DateRange.Text = "REPORTING PERIOD: From " + m_dtFrom.ToString("D") + " to " + m_dtTo.ToString("D");
 		}
 

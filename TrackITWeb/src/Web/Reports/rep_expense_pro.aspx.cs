@@ -112,7 +112,7 @@ namespace Privotia.TrackIT.Web
 				if((int)drTmp["PROID"] != curProId)
 				{
 					//if not the first pro
-					if(dProAmount >0)
+					if(TableReport.Rows.Count >= 1)
 					{
 						//Sub Total
 						if(TableReport.Rows.Count >= 1)
