@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Data; 
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Web.UI;
 using Privotia.TrackIT;
 
@@ -130,7 +131,7 @@ namespace Privotia.TrackIT.TrackITComponent
             }
             catch(Exception)
             {
-                return null;
+                throw;
             }
             finally
             {
@@ -233,11 +234,11 @@ namespace Privotia.TrackIT.TrackITComponent
             ",'" + dDate.ToString("yyyyMMdd") + "','" + 
             TWDatabase.FixDBString(sPurOrd) +
             "','" + TWDatabase.FixDBString(sInvNum) +
-            "'," + dAmount.ToString() +
-            "," + dMarkup.ToString() +
-            "," + dFixed.ToString() +
-            "," + dTax1.ToString() +
-            "," + dTax2.ToString() +
+            "'," + dAmount.ToString(CultureInfo.InvariantCulture) +
+            "," + dMarkup.ToString(CultureInfo.InvariantCulture) +
+            "," + dFixed.ToString(CultureInfo.InvariantCulture) +
+            "," + dTax1.ToString(CultureInfo.InvariantCulture) +
+            "," + dTax2.ToString(CultureInfo.InvariantCulture) +
             ",'" + TWDatabase.FixDBString(sDescription) +
             (bReqRei ? "','T'" : "','F'") +
             (bBillable ? ",'T'" : ",'F'") + ") END";
@@ -252,9 +253,9 @@ namespace Privotia.TrackIT.TrackITComponent
         string sSQL = "UPDATE TEMPACTEXP SET SHEET='" + guidSheetID.ToString() +
             "',PROJECT=" + iProjectID.ToString() + ",EMPLOYEE=" + iEmployeeID.ToString() +
             ",[GROUP]=" + iCategoryID.ToString() + ",DATE='" + dDate.ToString("yyyyMMdd") +
-            "',PURORD='" + CommonFunction.SqlText(sPurOrd) + "',INVNUM='" + CommonFunction.SqlText(sInvNum) + "',AMOUNT=" + dAmount.ToString() +
-            ",MARKUP=" + dMarkup.ToString() + ",FIXED=" + dFixed.ToString() +
-            ",TAX1=" + dTax1.ToString() + ",TAX2=" + dTax2.ToString() +
+            "',PURORD='" + CommonFunction.SqlText(sPurOrd) + "',INVNUM='" + CommonFunction.SqlText(sInvNum) + "',AMOUNT=" + dAmount.ToString(CultureInfo.InvariantCulture) +
+            ",MARKUP=" + dMarkup.ToString(CultureInfo.InvariantCulture) + ",FIXED=" + dFixed.ToString(CultureInfo.InvariantCulture) +
+            ",TAX1=" + dTax1.ToString(CultureInfo.InvariantCulture) + ",TAX2=" + dTax2.ToString(CultureInfo.InvariantCulture) +
             (bReqRei ? ",REQREI='T'" : ",REQREI='F'") +
             (bBillable ? ",BILLABLE='T'" : ",BILLABLE='F'") +
             (sDescription == "" ? "" : " , [DESC] = '"+CommonFunction.SqlText(sDescription)+"' ")

@@ -3,6 +3,7 @@ namespace Privotia.TrackIT.TrackITComponent {
 	using System.Data;
 	using System.ComponentModel;
 	using System.Data.SqlClient;
+	using System.Globalization;
 	
 	/// <summary>
 	/// Summary description for Component.
@@ -177,7 +178,7 @@ namespace Privotia.TrackIT.TrackITComponent {
 			dblETC =  (double)TWDatabase.ReadDataToObject(strSELECT);
 			
 			if (dblETC!=0){
-				strETC = Convert.ToString (dblETC * (Convert.ToDouble(PERCENT) /100));
+				strETC = Convert.ToString (dblETC * (Convert.ToDouble(PERCENT) /100), CultureInfo.InvariantCulture);
 				strSELECT = "UPDATE ASSIGN SET ETC=" + strETC + " WHERE ID="+ SqlLiteral(ID) +" AND EMPLOYEE=" + SqlLiteral(UID) + " AND PROJECT=" + SqlLiteral(PID) + " AND  TASK=" + SqlLiteral(TID) ;
 				TWDatabase.ExecuteSQL(strSELECT);
 			}
@@ -550,6 +551,7 @@ namespace Privotia.TrackIT.TrackITComponent {
 								dr["TASNAME"] = strProTasName;
 								dr["TOTAL"] = (double) r["TOTAL"];
 								dr["ESTTOTAL"] = dblEstimate;
+								dr["ETC"] = dblETC;
 								dr["PERCOM"] = dblPercent;
 								dtSummary.Rows.Add(dr);
 							}
@@ -757,9 +759,10 @@ namespace Privotia.TrackIT.TrackITComponent {
 			dtSummary.Columns.Add("PRONAME", System.Type.GetType("System.String")) ;
 			dtSummary.Columns.Add("TOTAL", System.Type.GetType("System.Double")) ;
 			dtSummary.Columns.Add("CATNAME", System.Type.GetType("System.String")) ;
+			SqlDataReader r = null;
 			try
 			{
-				SqlDataReader r = TWDatabase.ReadDataToReader(strSELECT);
+				r = TWDatabase.ReadDataToReader(strSELECT);
 				while (r.Read())
 				{
 					strProname = r["PRONAME"].ToString();
@@ -826,6 +829,10 @@ namespace Privotia.TrackIT.TrackITComponent {
 			{
 				return null ;
 			}
+			finally
+			{
+				if (r != null) r.Close();
+			}
 		}
 
 		/// <summary>
@@ -864,9 +871,10 @@ namespace Privotia.TrackIT.TrackITComponent {
 			DataTable dtCategory = new DataTable();
 			dtCategory.Columns.Add("CATNAME", System.Type.GetType("System.String")) ;
 			dtCategory.Columns.Add("TOTAL", System.Type.GetType("System.Double")) ;
+			SqlDataReader r = null;
 			try
 			{
-				SqlDataReader r = TWDatabase.ReadDataToReader(strSelect);
+				r = TWDatabase.ReadDataToReader(strSelect);
 				while (r.Read())
 				{
 					strCatname = r["CATNAME"].ToString();
@@ -895,6 +903,10 @@ namespace Privotia.TrackIT.TrackITComponent {
 			catch (System.Exception )
 			{
 				return null;
+			}
+			finally
+			{
+				if (r != null) r.Close();
 			}
 		}
 

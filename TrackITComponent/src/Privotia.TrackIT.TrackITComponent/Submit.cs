@@ -227,6 +227,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			int iCount = (objCount == null ? 0 : (int)objCount);
 			if (iCount == 0)
 			{
+				conPro.Close();
 				throw new Exception("There are no time entries to submit in this given date range.");
 			}
 
@@ -392,6 +393,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			int iCount = (objCount == null ? 0 : (int)objCount);
 			if (iCount == 0)
 			{
+				conPro.Close();
 				throw new Exception("There are no expenses to submit in this given date range.");
 			}
 

@@ -413,7 +413,7 @@ namespace Privotia.TrackIT.TrackITComponent
 					" , [DATE] = '"+dtDate.ToString("yyyyMMdd")+"' "+
 					" , START = '"+strStart+"'"+
 					" , STOP = '"+strStop+"'"+
-					" , TOTAL = "+ Duration +
+					" , TOTAL = "+ dTotal.ToString(CultureInfo.InvariantCulture) +
 					" , OTCOSTID = " + ((bCTC)?CommonFunction.SqlInteger(COST):"1") +
 					" , OTRATEID = " + CommonFunction.SqlInteger(RATE);
 
@@ -1349,6 +1349,8 @@ namespace Privotia.TrackIT.TrackITComponent
 			SqlDataReader reader = TWDatabase.ReadDataToReader(strSQL);	
 			if(!CheckOverlap(reader, strStart, strStop)) 
 			{
+				reader.Close();
+				conn.Close();
 				return false;
 			}
 			reader.Close();
@@ -1490,7 +1492,7 @@ namespace Privotia.TrackIT.TrackITComponent
 			strSQL+="','" + dStop.ToString("HHmm");		//stopTime
 
 			TimeSpan ts = dStop - dStart;
-			strSQL+="'," + (ts.TotalMinutes/60.0).ToString("F2");	//dTotal,2 digit
+			strSQL+="'," + (ts.TotalMinutes/60.0).ToString("F2", CultureInfo.InvariantCulture);	//dTotal,2 digit
 			strSQL+="," + ((bCTC)?iCliOTProRate.ToString():"1");
 			strSQL+="," + iComOTProRate.ToString();
 		
